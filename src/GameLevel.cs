@@ -115,8 +115,8 @@ public class GameLevel {
          asset_loader.Load<Texture>("Assets/themes/"+theme_name+"/background.png", "background");
          asset_loader.Load<Texture>("Assets/themes/"+theme_name+"/tileset.png", "tileset");
          asset_loader.Load<TextAsset>("Assets/themes/"+theme_name+"/tileset.txt", "tileset data");
-         splash_assets = new SpriteAssets("splash", asset_loader, theme_name);
       }
+      splash_assets = new SpriteAssets("splash", asset_loader, theme_name);
       // Parallax layers are numbered from 1, so a value of 3 loads parallax1.png to parallax3.png.
       parallax_layers = themes.GetInt(theme_name, "parallax", 0);
       for (int l = 1; l <= parallax_layers; l += 1) {
@@ -150,8 +150,8 @@ public class GameLevel {
       } else {
          int[][] map = tile_level.Set(asset_loader.Get<Texture>("background"), asset_loader.Get<Texture>("tileset"), asset_loader.Get<TextAsset>("level"), asset_loader.Get<TextAsset>("tileset data"));
          level_data = new LevelData(map);
-         splash_assets.LoadDone();
       }
+      splash_assets.LoadDone();
       if (parallax_layers > 0) {
          parallax_bitmap = new ParallaxBitmap(material, parallax_layers);
          for (int l = 1; l <= parallax_layers; l += 1) {

@@ -271,7 +271,7 @@ public class MainMenu : global::State
 		}
 
 		// While a gamepad is being mapped, the mapper takes over updating, rendering and input.
-		if ( Main.controlpad_mapper.GetMode() != ControlpadMapper.Mode.NONE)
+		if ( Main.controlpad_mapper.GetMode() != ControlPadMapper.Mode.IDLE)
 		{
 			Main.controlpad_mapper.Update( deltaTime);
 			return;
@@ -353,7 +353,7 @@ public class MainMenu : global::State
 			return;
 		}
 
-		if ( Main.controlpad_mapper.GetMode() != ControlpadMapper.Mode.NONE)
+		if ( Main.controlpad_mapper.GetMode() != ControlPadMapper.Mode.IDLE)
 		{
 			Main.controlpad_mapper.Render();
 			return;
@@ -402,7 +402,7 @@ public class MainMenu : global::State
 
 	public override void ProcessInput()
 	{
-		if ( Main.controlpad_mapper.GetMode() != ControlpadMapper.Mode.NONE)
+		if ( Main.controlpad_mapper.GetMode() != ControlPadMapper.Mode.IDLE)
 		{
 			Main.controlpad_mapper.ProcessInput();
 			return;
@@ -889,15 +889,15 @@ public class MainMenu : global::State
 			player = Main.player_character_manager.player_characters[i];
 			block_type = player.GetCenterBlock();
 
-			if ( block_type >= BlockProperties.Type.CUSTOM_CHARACTER_0 && block_type <= BlockProperties.Type.CUSTOM_CHARACTER_7 && player.changed_appearance == false)
+			if ( block_type >= BlockProperties.Type.COLOUR_GREY && block_type <= BlockProperties.Type.COLOUR_GREEN && player.changed_appearance == false)
 			{
-				// Tiles CUSTOM_CHARACTER_0 to CUSTOM_CHARACTER_7 give colour 0 to 7, so tile 3
-				// gives colour 3.
-				SwapColour( player, (int)block_type - (int)BlockProperties.Type.CUSTOM_CHARACTER_0);
+				// Tiles COLOUR_GREY to COLOUR_GREEN give colour 0 to 7, so COLOUR_BLACK (the third)
+				// gives colour 2.
+				SwapColour( player, (int)block_type - (int)BlockProperties.Type.COLOUR_GREY);
 			}
-			if ( block_type >= BlockProperties.Type.CUSTOM_CHARACTER_CAT && block_type <= BlockProperties.Type.CUSTOM_CHARACTER_BEAR && player.changed_appearance == false)
+			if ( block_type >= BlockProperties.Type.ANIMAL_BUNNY && block_type <= BlockProperties.Type.ANIMAL_KITTEN && player.changed_appearance == false)
 			{
-				player.SetAnimal( (int)BlockProperties.Type.CUSTOM_CHARACTER_CAT);
+				player.SetAnimal( (int)block_type - (int)BlockProperties.Type.ANIMAL_BUNNY);
 				player.Magic();
 			}
 		}

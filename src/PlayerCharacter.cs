@@ -895,26 +895,32 @@ public class PlayerCharacter {
 				// 0.75.
 				if (vel.y < -jump_anim_threshold_water) {
 					sprite.SetFrame(jump_anim[0]);
-				}crown.SetFrame(jump_anim[0]);
+					crown.SetFrame(jump_anim[0]);
+				}
 				if (vel.y >= -jump_anim_threshold_water && vel.y <= jump_anim_threshold_water) {
 					sprite.SetFrame(jump_anim[1]);
-				}crown.SetFrame(jump_anim[1]);
+					crown.SetFrame(jump_anim[1]);
+				}
 				if (vel.y > jump_anim_threshold_water) {
 					sprite.SetFrame(jump_anim[2]);
-				}crown.SetFrame(jump_anim[2]);
+					crown.SetFrame(jump_anim[2]);
+				}
 			} else {
 				animator.Stop();
 				crown_animator.Stop();
 				anim_state = AnimState.JUMP;
 				if (vel.y < -jump_anim_threshold) {
 					sprite.SetFrame(jump_anim[0]);
-				}crown.SetFrame(jump_anim[0]);
+					crown.SetFrame(jump_anim[0]);
+				}
 				if (vel.y >= -jump_anim_threshold && vel.y <= jump_anim_threshold) {
 					sprite.SetFrame(jump_anim[1]);
-				}crown.SetFrame(jump_anim[1]);
+					crown.SetFrame(jump_anim[1]);
+				}
 				if (vel.y > jump_anim_threshold) {
 					sprite.SetFrame(jump_anim[2]);
-				}crown.SetFrame(jump_anim[2]);
+					crown.SetFrame(jump_anim[2]);
+				}
 			}
 		}
 

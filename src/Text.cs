@@ -732,7 +732,7 @@ public class Text : IManagable
         return y;
     }
 
-    public void Disable(bool b)
+    public void Disable(bool b = true)
     {
         disabled = b;
     }
