@@ -63,7 +63,7 @@ public class Debug_Square : IRenderable {
     
     public void SetColour(int r, int g, int b)
     {
-        square.SetColour(r, g, b);
+        square.SetColour(r / 255f, g / 255f, b / 255f);
     }
 
     /// <summary>

@@ -47,11 +47,6 @@ public class Gameplay : State
 	private Phase phase = Phase.LOADING;
 	private Timer level_timer;
 	private int levels_played;
-	/// <summary>
-	/// Score in this match by player index, kills minus deaths as on the score screen, to pick
-	/// who wears the crown.
-	/// </summary>
-	private int[] scores = new int[Main.TOTAL_PLAYERS];
 	private float[] respawn_countdown = new float[Main.TOTAL_PLAYERS];
 	/// <summary>
 	/// A straight start from "gameplay test" has no characters, so players join by pressing a
@@ -79,6 +74,12 @@ public class Gameplay : State
 		if ( level_name == "" || level_name == "Menu")
 		{
 			level_name = Main.level_list.GetNextItem();
+		}
+		else
+		{
+			// The playlist moves on from the named level, so the next level is another one.
+			Main.level_list.SetCurrentItem( level_name);
+			Main.level_list.GetNextItem();
 		}
 		game_level = new GameLevel( Main.pixel_material, Main.particle_manager, Main.block_properties, Main.levels, Main.themes, level_name, LevelLoaded);
 	}
@@ -277,7 +278,6 @@ public class Gameplay : State
 				{
 					Debug.Log( "Gameplay: " + Name( killer) + " stomped " + Name( victim));
 					Main.score_board.AddKill( GetIndex( killer));
-					scores[GetIndex( killer)]++;
 					Die( victim, "death");
 					stack++;
 				}
@@ -396,7 +396,6 @@ public class Gameplay : State
 		character.Kill( sound);
 		character.Disable( true);
 		Main.score_board.AddDeath( GetIndex( character));
-		scores[GetIndex( character)]--;
 		respawn_countdown[GetIndex( character)] = RESPAWN_SECONDS;
 		UpdateCrown();
 	}
@@ -416,16 +415,17 @@ public class Gameplay : State
 	private void UpdateCrown()
 	{
 		int total = Main.player_character_manager.player_characters.Count;
-		int best = scores[0];
+		int best = Main.score_board.GetScore( 0);
 		int leader = 0;
 		for ( int i=1; i<total; i++)
 		{
-			if ( scores[i] > best)
+			int score = Main.score_board.GetScore( i);
+			if ( score > best)
 			{
-				best = scores[i];
+				best = score;
 				leader = i;
 			}
-			else if ( scores[i] == best)
+			else if ( score == best)
 			{
 				leader = -1;
 			}

@@ -616,6 +616,7 @@ public class MainMenu : global::State
 				gamepad_menu.Destroy();
 			}
 			gamepad_menu = new Menu( gamepad_settings, GamepadMapping);
+			gamepad_menu.SetControlPad( cur_controlpad);
 
 			cur_menu = gamepad_menu;
 		}

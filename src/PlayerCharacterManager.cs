@@ -27,12 +27,12 @@ public class PlayerCharacterManager
     }
 
     /// <summary>
-    /// The first two joiners get new characters. After that a joiner takes the first character with
-    /// no controller, or failing that the one idle longest.
+    /// Joiners get new characters up to TOTAL_PLAYERS. After that a joiner takes the first character
+    /// with no controller, or failing that the one idle longest.
     /// </summary>
     public PlayerCharacter AssignControllerToNewPlayer(PlayerController pc)
     {
-        if (player_characters.Count < 2)
+        if (player_characters.Count < Main.TOTAL_PLAYERS)
         {
             // Any count % 1 is 0, so every human character is created with animal type 0.
             int animal_type = player_characters.Count % 1;

@@ -1,13 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Last state: asks the application to quit as soon as it is built.
+/// Last state: saves the settings and asks the application to quit as soon as it is built.
 /// </summary>
 public class Quit : State
 {
 	public Quit( StateManager state_manager, State.LoadDone callback) : base( state_manager, callback)
 	{
 		Debug.Log( "Quit: quitting");
+		// Settings save a moment after the last change, so a change just made is saved now.
+		Main.settings.Save();
 		Application.Quit();
 		load_done();
 	}

@@ -110,7 +110,10 @@ public class ScoreBoard
 		deaths[player_index]++;
 	}
 
-	private int GetScore( int player_index)
+	/// <summary>
+	/// Kills minus deaths, as the score screen shows it.
+	/// </summary>
+	public int GetScore( int player_index)
 	{
 		return kills[player_index] - deaths[player_index];
 	}

@@ -48,6 +48,8 @@ static class GameRun
 		StringWriter log = new StringWriter();
 		Directory.SetCurrentDirectory(folder);
 		Console.SetOut(log);
+		// A new process would start unpaused; an earlier run in this one may have left it set.
+		Main.paused = false;
 		int code;
 		try
 		{

@@ -47,9 +47,10 @@ namespace UnityEngine.InputSystem
 			queued.Add((device, InputDeviceChange.Removed));
 		}
 
-		/// <summary>No devices plugged in, no changes queued.</summary>
+		/// <summary>No devices plugged in, no listeners, no changes queued.</summary>
 		internal static void Reset()
 		{
+			onDeviceChange = null;
 			devices.Clear();
 			queued.Clear();
 		}
