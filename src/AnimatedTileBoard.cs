@@ -28,7 +28,6 @@ public class AnimatedTileBoard : TileBoard
 	}
 
 	List<FrameSet> frame_sets = new List<FrameSet>();
-	bool running;
 
 	public AnimatedTileBoard(Material material, int tiles_x, int tiles_y) : base(material, tiles_x, tiles_y) { }
 
@@ -98,13 +97,10 @@ public class AnimatedTileBoard : TileBoard
 				}
 			}
 		}
-		running = true;
 	}
 
 	public void Update(float deltaTime)
 	{
-		if (!running)
-			return;
 		foreach (FrameSet set in frame_sets)
 		{
 			set.time_left -= deltaTime;
@@ -130,6 +126,5 @@ public class AnimatedTileBoard : TileBoard
 	{
 		base.Reset();
 		frame_sets.Clear();
-		running = false;
 	}
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Plays named animations from an Anims set on a sprite, at a fixed number of frames per second.
 /// Play loops; PlayOnce plays to the end and then loops another animation.

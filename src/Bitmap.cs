@@ -56,7 +56,6 @@ public class Bitmap
 		this.contains_white = contains_white;
 		colour = this.material.color;
 		colour.a = 1f;
-		mesh_pos = new Vector3(0f, 0f, 0f);
 
 		mesh = new Mesh();
 		verts = new Vector3[4];

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A screen-sized canvas that sprite frames are stamped onto, so blood that has come to rest
-/// stays in the level as part of one texture. Pixels are pasted on the CPU and uploaded once per
+/// stays in the level as part of one texture. Pixels are pasted on the CPU and uploaded at the next
 /// Render; the canvas is a Bitmap at world (0, 0), so a 480x272 canvas covers the screen.
 /// </summary>
 public class BitmapPaste
@@ -25,12 +25,6 @@ public class BitmapPaste
 		texture.filterMode = FilterMode.Point;
 		bitmap = new Bitmap(material, texture, contains_white);
 		dirty = true;
-	}
-
-	public void Destroy()
-	{
-		bitmap.Destroy();
-		Object.Destroy(texture);
 	}
 
 	public void SetLayer(float z)

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class Gameplay : State
 {
-	// The match rules src leaves open, kept here in one place.
+	// The match rules, kept here in one place.
 	/// <summary>
 	/// Seconds each level is played before the match moves on to the next one.
 	/// </summary>
@@ -26,8 +26,7 @@ public class Gameplay : State
 	/// </summary>
 	private const float PUSH_AMOUNT = 1f;
 	/// <summary>
-	/// Sound of a death on a DEATH block. lava_death is left for a lava hazard, which src does
-	/// not make deadly.
+	/// Sound of a death on a DEATH block. lava_death is unused: LAVA blocks do not kill.
 	/// </summary>
 	private const string DEATH_BLOCK_SOUND = "env_death";
 

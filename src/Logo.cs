@@ -14,7 +14,7 @@ public class Logo : State
 
 	public Logo( StateManager state_manager, State.LoadDone callback) : base( state_manager, callback)
 	{
-		// Stage 0 holds the logo, stage 1 waits (-1) while the menu fades in.
+		// Stage 0 holds the logo; stage 1 changes to the menu and waits (-1) for good.
 		sequence = new Sequence();
 		sequence.AddStage( SHOW_SECONDS, 0, () => Debug.Log( "Logo: showing logo"));
 		sequence.AddStage( -1, 1, () => this.state_manager.ChangeState( StateManager.Type.MENU));

@@ -16,8 +16,6 @@ public class ProgressBar
 		this.height = height;
 		background = new BitmapPx(0, 0, width, height);
 		fill = new BitmapPx(0, 0, 0, height);
-		SetLayer(Main.GAME_GUI);
-		SetPos(0f, 0f);
 	}
 
 	public void Destroy()

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -8,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class ScoreBoard
 {
-	private const int MAX_PLAYERS = 8;
+	private const int MAX_PLAYERS = Main.TOTAL_PLAYERS;
 	private const int HEADING_Y = 28;
 	private const int ROW_TOP = 44;
 	private const int ROW_HEIGHT = 24;
@@ -142,20 +143,8 @@ public class ScoreBoard
 	/// </summary>
 	private List<int> GetRanking()
 	{
-		List<int> ranked = new List<int>();
-		for ( int i=0; i<MAX_PLAYERS; i++)
-		{
-			if ( taking_part[i])
-			{
-				int pos = 0;
-				while ( pos < ranked.Count && GetScore( ranked[pos]) >= GetScore( i))
-				{
-					pos++;
-				}
-				ranked.Insert( pos, i);
-			}
-		}
-		return ranked;
+		// OrderByDescending is a stable sort.
+		return Enumerable.Range( 0, MAX_PLAYERS).Where( i => taking_part[i]).OrderByDescending( GetScore).ToList();
 	}
 
 	/// <summary>

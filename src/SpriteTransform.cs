@@ -7,7 +7,6 @@ using UnityEngine;
 public class SpriteTransform : Sprite
 {
 	Vector3 scale = new Vector3(1f, 1f, 1f);
-	Matrix4x4 matrix;
 
 	public SpriteTransform(Material material, int width, int height, bool centred = false) : base(material, width, height, centred, false) { }
 
@@ -19,7 +18,6 @@ public class SpriteTransform : Sprite
 
 	public override void Render()
 	{
-		matrix.SetTRS(GetMeshPos(), Quaternion.identity, scale);
-		Graphics.DrawMesh(mesh, matrix, material, 0);
+		Graphics.DrawMesh(mesh, Matrix4x4.TRS(GetMeshPos(), Quaternion.identity, scale), material, 0);
 	}
 }

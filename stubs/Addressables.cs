@@ -15,10 +15,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 		public Type type;
 		public object result;
 		public AsyncOperationStatus status;
-		public bool done;
-		/// <summary>The boxed handle passed to Completed handlers, and those handlers.</summary>
-		public object handle;
+		/// <summary>The Completed handlers, and what calls them with the handle.</summary>
 		public Delegate completed;
+		public Action fire_completed;
 	}
 
 	/// <summary>Handle to one load. Completed fires on the frame the load finishes, or at once when subscribed after that.</summary>
@@ -29,15 +28,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 		internal AsyncOperationHandle(AssetOperation op) { this.op = op; }
 
 		public T Result { get { return op != null && op.result is T t ? t : default(T); } }
-		public bool IsDone { get { return op != null && op.done; } }
 		public AsyncOperationStatus Status { get { return op == null ? AsyncOperationStatus.None : op.status; } }
-
-		public bool IsValid() { return op != null; }
 
 		public event Action<AsyncOperationHandle<T>> Completed
 		{
 			add {
-				if (op.done) value(this);
+				if (op.status != AsyncOperationStatus.None) value(this);
 				else op.completed = Delegate.Combine(op.completed, value);
 			}
 			remove { op.completed = Delegate.Remove(op.completed, value); }
@@ -56,7 +52,7 @@ namespace UnityEngine.AddressableAssets
 		{
 			var op = new AssetOperation { address = address, type = typeof(T) };
 			var handle = new AsyncOperationHandle<T>(op);
-			op.handle = handle;
+			op.fire_completed = () => ((Action<AsyncOperationHandle<T>>)op.completed)?.Invoke(handle);
 			pending.Add(op);
 			return handle;
 		}
@@ -80,8 +76,7 @@ namespace UnityEngine.AddressableAssets
 					op.result = null;
 				}
 				op.status = op.result != null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-				op.done = true;
-				op.completed?.DynamicInvoke(op.handle);
+				op.fire_completed();
 			}
 		}
 

@@ -20,10 +20,18 @@ static class GameRun
 		return path;
 	}
 
+	/// <summary>All working folders of this test run, removed when it ends.</summary>
+	static readonly string folders = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	static GameRun()
+	{
+		AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(folders, true);
+	}
+
 	/// <summary>A new working folder with the data; settings.conf gets the given lines, if any.</summary>
 	public static string NewFolder(string settings = null)
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(folders, Guid.NewGuid().ToString("N"));
 		foreach (string data in new[] { "Assets", "GamepadLayouts", "FontConvert" })
 			Copy(Path.Combine(root, data), Path.Combine(folder, data));
 		if (settings != null)

@@ -11,7 +11,6 @@ namespace UnityEngine.InputSystem
 		public string name { get; internal set; }
 		public string displayName { get; internal set; }
 		public string shortDisplayName { get; internal set; }
-		public InputControl parent { get; private set; }
 		readonly List<InputControl> children = new List<InputControl>();
 
 		internal InputControl(string name)
@@ -20,12 +19,8 @@ namespace UnityEngine.InputSystem
 			displayName = name;
 		}
 
-		/// <summary>Full path from the device, as in "/XboxController/dpad/left".</summary>
-		public string path => parent == null ? "/" + name : parent.path + "/" + name;
-
 		internal T Add<T>(T child) where T : InputControl
 		{
-			child.parent = this;
 			children.Add(child);
 			return child;
 		}
@@ -52,7 +47,8 @@ namespace UnityEngine.InputSystem
 				child.Release();
 		}
 
-		public override string ToString() => GetType().Name + ":" + path;
+		/// <summary>As Unity logs a device (only devices are logged): "Gamepad:/XboxController".</summary>
+		public override string ToString() => GetType().Name + ":/" + name;
 	}
 
 	public abstract class InputControl<TValue> : InputControl

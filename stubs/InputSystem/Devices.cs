@@ -1,5 +1,5 @@
-// Plain stand-in for the Input System's devices: InputDevice, Gamepad, Joystick, Keyboard, Pointer
-// and Mouse, each with the child controls src looks up. Gamepads and joysticks are created by the
+// Plain stand-in for the Input System's devices: InputDevice, Gamepad, Joystick, Keyboard and
+// Mouse, each with the child controls src looks up. Gamepads and joysticks are created by the
 // player's input script; the keyboard and mouse always exist.
 using System.Linq;
 using UnityEngine.InputSystem.Controls;
@@ -114,16 +114,11 @@ namespace UnityEngine.InputSystem
 		public KeyControl quoteKey { get; }
 	}
 
-	public class Pointer : InputDevice
-	{
-		internal Pointer(string display_name) : base(display_name, "", display_name) { }
-	}
-
-	public class Mouse : Pointer
+	public class Mouse : InputDevice
 	{
 		public static Mouse current { get; } = new Mouse();
 
-		Mouse() : base("Mouse")
+		Mouse() : base("Mouse", "", "Mouse")
 		{
 			leftButton = Add(new KeyControl("leftButton", KeyCode.Mouse0));
 			rightButton = Add(new KeyControl("rightButton", KeyCode.Mouse1));

@@ -2,24 +2,12 @@
 // device-change event, and the small namespaces src imports. The player (stubs/Player.cs) plugs
 // devices in and out between frames; nothing here talks to real hardware.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine.InputSystem
 {
-	public enum InputDeviceChange
-	{
-		Added,
-		Removed,
-		Disconnected,
-		Reconnected,
-		Enabled,
-		Disabled,
-		UsageChanged,
-		ConfigurationChanged,
-		SoftReset,
-		HardReset
-	}
+	/// <summary>Only the changes the player raises.</summary>
+	public enum InputDeviceChange { Added, Removed }
 
 	public static class InputSystem
 	{
@@ -68,35 +56,25 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.Layouts
 {
-	/// <summary>What the device reports about itself; the strings are never null.</summary>
+	/// <summary>What the device reports about itself; the devices never give null strings.</summary>
 	public struct InputDeviceDescription
 	{
-		string _manufacturer, _product;
-		public string manufacturer { get => _manufacturer ?? ""; set => _manufacturer = value; }
-		public string product { get => _product ?? ""; set => _product = value; }
+		public string manufacturer { get; internal set; }
+		public string product { get; internal set; }
 	}
 }
 
 namespace UnityEngine.InputSystem.Utilities
 {
-	public struct ReadOnlyArray<TValue> : IReadOnlyList<TValue>
+	public struct ReadOnlyArray<TValue>
 	{
 		readonly TValue[] array;
-		public ReadOnlyArray(TValue[] array) { this.array = array ?? new TValue[0]; }
-		public int Count => array == null ? 0 : array.Length;
+		public ReadOnlyArray(TValue[] array) { this.array = array; }
+		public int Count => array.Length;
 		public TValue this[int index] => array[index];
-		public IEnumerator<TValue> GetEnumerator() => ((IEnumerable<TValue>)(array ?? new TValue[0])).GetEnumerator();
-		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}
 }
 
-// src imports these namespaces but uses nothing from them; one type each makes the import resolve.
-namespace UnityEngine.InputSystem.LowLevel
-{
-	public struct InputEventPtr { }
-}
-
-namespace UnityEngine.InputSystem.HID
-{
-	public static class HIDSupport { }
-}
+// src imports these namespaces but uses nothing from them.
+namespace UnityEngine.InputSystem.LowLevel { }
+namespace UnityEngine.InputSystem.HID { }

@@ -1,6 +1,4 @@
 // Plain stand-in for UnityEngine.Color and UnityEngine.Color32 (public mutable fields, as Unity's).
-using System.Globalization;
-
 namespace UnityEngine
 {
 	public struct Color
@@ -23,8 +21,6 @@ namespace UnityEngine
 			t = t < 0 ? 0 : t > 1 ? 1 : t;
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public struct Color32
@@ -35,7 +31,5 @@ namespace UnityEngine
 		public byte a;
 
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-		public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
 	}
 }

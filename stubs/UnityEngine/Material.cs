@@ -83,7 +83,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The main colour, _BaseColor (white when unset).</summary>
-		public Color color { get { return GetColor("_BaseColor"); } }
+		public Color color { get { return colors.TryGetValue("_BaseColor", out Color c) ? c : Color.white; } }
 
 		/// <summary>True only when the shader has that property.</summary>
 		public bool HasProperty(string name) { return shader.properties.ContainsKey(name); }
@@ -95,12 +95,8 @@ namespace UnityEngine
 
 		public void SetColor(string name, Color value) { colors[name] = value; }
 
-		public Color GetColor(string name) { return colors.TryGetValue(name, out Color c) ? c : Color.white; }
-
 		public void SetInt(string name, int value) { ints[name] = value; }
 		public void SetInt(int nameID, int value) { SetInt(Shader.IDToName(nameID), value); }
-
-		public int GetInt(string name) { return ints.TryGetValue(name, out int i) ? i : 0; }
 
 		/// <summary>Reads a plain-text .mat file (format in the class summary); the material is named after the file.</summary>
 		internal static Material Load(string path)

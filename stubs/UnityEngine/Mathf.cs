@@ -4,7 +4,6 @@ namespace UnityEngine
 	public struct Mathf
 	{
 		public static float Abs(float f) { return System.Math.Abs(f); }
-		public static int Abs(int value) { return System.Math.Abs(value); }
 		public static float Floor(float f) { return (float)System.Math.Floor(f); }
 		public static float Sin(float f) { return (float)System.Math.Sin(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }

@@ -15,12 +15,8 @@ namespace UnityEngine
 		{
 			if ((object)obj == null) return;
 			obj.destroyed = true;
-			if (obj is GameObject game_object) {
+			if (obj is GameObject game_object)
 				foreach (Component component in game_object.components) component.destroyed = true;
-				game_object.components.Clear();
-			} else if (obj is Component component && component.gameObject != null) {
-				component.gameObject.components.Remove(component);
-			}
 		}
 
 		static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
@@ -32,8 +28,6 @@ namespace UnityEngine
 		}
 
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
-
-		public override string ToString() { return (name ?? "") + " (" + GetType().FullName + ")"; }
 	}
 
 	/// <summary>Something attached to a GameObject.</summary>
@@ -51,13 +45,10 @@ namespace UnityEngine
 	/// <summary>Base of game scripts. The player sends the Unity messages (OnEnable, Start, Update) with SendUnityMessage.</summary>
 	public class MonoBehaviour : Behaviour
 	{
-		/// <summary>Calls the instance method of that name, whatever its access, if the script has one; true if it did.</summary>
-		internal bool SendUnityMessage(string method_name)
+		/// <summary>Calls the instance method of that name, whatever its access, if the script has one.</summary>
+		internal void SendUnityMessage(string method_name)
 		{
-			var method = GetType().GetMethod(method_name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
-			if (method == null) return false;
-			method.Invoke(this, null);
-			return true;
+			GetType().GetMethod(method_name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, System.Type.EmptyTypes, null)?.Invoke(this, null);
 		}
 	}
 

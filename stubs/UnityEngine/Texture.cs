@@ -11,11 +11,9 @@ namespace UnityEngine
 		public string text { get; }
 
 		public TextAsset(string text) { this.text = text; }
-
-		public override string ToString() { return text; }
 	}
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Point, Bilinear }
 
 	public class Texture : Object
 	{

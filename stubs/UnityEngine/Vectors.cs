@@ -1,6 +1,4 @@
 // Plain stand-in for UnityEngine's vector value types: Vector2, Vector3, Vector2Int (public mutable fields, as Unity's).
-using System.Globalization;
-
 namespace UnityEngine
 {
 	public struct Vector2
@@ -11,7 +9,6 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
@@ -23,8 +20,6 @@ namespace UnityEngine
 			float dx = a.x - b.x, dy = a.y - b.y;
 			return (float)System.Math.Sqrt(dx * dx + dy * dy);
 		}
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y); }
 	}
 
 	public struct Vector3
@@ -41,9 +36,6 @@ namespace UnityEngine
 		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z); }
 	}
 
 	public struct Vector2Int
@@ -55,7 +47,5 @@ namespace UnityEngine
 
 		/// <summary>Floors each component (-0.5 gives -1).</summary>
 		public static Vector2Int FloorToInt(Vector2 v) { return new Vector2Int((int)System.Math.Floor(v.x), (int)System.Math.Floor(v.y)); }
-
-		public override string ToString() { return "(" + x + ", " + y + ")"; }
 	}
 }
