@@ -532,8 +532,6 @@ public class MainMenu : global::State
 				PopupDialogue_TextAsset( "dialogue demo notes");
 				break;
 			case "whats new":
-				// Only a centred popup is shifted by half its width, so a left-aligned popup
-				// starts at x=240.
 				PopupDialogue_TextAsset( "dialogue whats new", align: Text.Align.LEFT);
 				break;
 			case "level editor":
@@ -560,9 +558,9 @@ public class MainMenu : global::State
 		popup.SetAlign( align, Text.VAlign.CENTER);
 		popup.SetText( text);
 		int x = 240;
-		if ( align == Text.Align.CENTER)
+		if ( align != Text.Align.CENTER)
 		{
-			// For example, a popup 100 pixels wide is placed at x=190.
+			// A centred text already centres itself on x; any other is shifted by half its width.
 			x -= popup.GetWidth() / 2;
 		}
 		popup.SetPos( x, 136);

@@ -164,8 +164,6 @@ public class PlayerCharacter_AI : PlayerCharacter
             case "very easy":
                 Debug_Log("Difficulty: VERY EASY");
                 reaction_time = 2;
-                // Very easy keeps confused_frequency at 0.5, but the next confusion is drawn from
-                // 0.5 up to confused_duration (5s). See GameState_Confused.
                 confused_frequency = 0.5f;
                 confused_duration = 5.0f;
                 timer_confused_frequency.Start();
@@ -379,9 +377,8 @@ public class PlayerCharacter_AI : PlayerCharacter
 
         if(v_dir < 0) //Look for opponent above while heading up
         {
-            // A signed difference here, unlike the absolute v_dist computed each frame. It is
-            // overwritten next frame.
-            v_dist = opponent.GetY() - GetY();
+            // How far the opponent is above; overwritten by the absolute v_dist next frame.
+            v_dist = GetY() - opponent.GetY();
             if(v_dist >= 0f && v_dist <= attack_v_diff && !timer_min_sweep_duration.Running())
             {
                 Debug_Log("Exit sweep while heading up, v_dist: " + v_dist + " less than " + attack_v_diff);
@@ -425,9 +422,8 @@ public class PlayerCharacter_AI : PlayerCharacter
         if (timer_confused_duration.JustExpired())
         {
             game_state = GameState.HUNT;
-            // The next confusion starts between 0.5s and confused_duration from now. The draw uses
-            // the duration setting, not the frequency.
-            float new_confused_start = UnityEngine.Random.Range(0.5f, confused_duration);
+            // The next confusion starts between 0.5s and confused_frequency from now.
+            float new_confused_start = UnityEngine.Random.Range(0.5f, confused_frequency);
             timer_confused_frequency.Restart(new_confused_start);
             Debug_Log("...finished confused. Next one in " + new_confused_start);
         }

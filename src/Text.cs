@@ -65,7 +65,7 @@ public class Text : IManagable
 
         if(update_rate_seconds > 0.0f)
         {
-            update_delay = new Timer(update_rate_seconds);
+            update_delay = new Timer(update_rate_seconds, true);
         }
 
         // The timeout stays stopped until SetText is given a non-zero timeout_time; when it
@@ -270,7 +270,7 @@ public class Text : IManagable
         }
         else
         {
-            pulse_delay = new Timer(seconds);
+            pulse_delay = new Timer(seconds, true);
             pulse_state = Pulse.IDLE;
         }
     }

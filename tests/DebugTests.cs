@@ -29,13 +29,18 @@ public class DebugTests
 		List<string> script = new List<string> { GameRun.TO_MENU, "press Return", "frames 30" };
 		for (int i = 0; i < 4; i++)
 			script.AddRange(new[] { "press F", "frames 1" });
-		script.Add("frames 10");
+		script.Add("frames 40");
 		GameRun.Play(folder, script.ToArray());
 		Text text = MainField<Text>("debug_text_test");
-		Assert.StartsWith("FRAME\nFPS: ", GameRun.Field<string>(text, "text"));
-		Assert.Contains("Screen size: 1920,1080, ratio: 1.7777778, widescreen: True, pixel perfect: True", GameRun.Field<string>(text, "text"));
+		string shown = GameRun.Field<string>(text, "text");
+		Assert.StartsWith("FRAME\nFPS: ", shown);
+		Assert.Contains("Screen size: 1920,1080, ratio: 1.7777778, widescreen: True, pixel perfect: True", shown);
 		Mesh mesh = GameRun.Field<Mesh>(text, "mesh");
 		Assert.True(Drawn(mesh) && mesh.vertices.Length > 0);
+		// The mesh is rebuilt on each tick of the rate, so it shows the latest text, not the first.
+		Text fresh = new Text(Main.fonts["small"]);
+		fresh.SetText(shown);
+		Assert.Equal(GameRun.Field<Mesh>(fresh, "mesh").uv, mesh.uv);
 		float rotation = MenuField<BitmapPx>("portal").GetRotation();
 
 		// P runs exactly one game update; Alt+D stops the debug drawing

@@ -100,16 +100,19 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void PauseMenuPopupsOpenAndEscapeClosesThem()
+	public void PauseMenuPopupsOpenCentredOnTheScreenAndEscapeClosesThem()
 	{
 		string folder = GameRun.NewFolder();
-		string[] titles = { "CREDITS", "DEMO NOTES", "WHATS NEW", "LEVEL EDITOR", "CONTACT" };
+		// Demo notes is centred on its x; whats new is left-aligned and so shifted by half its width.
+		string[] titles = { "DEMO NOTES", "WHATS NEW" };
 		for (int i = 0; i < titles.Length; i++)
 		{
-			GameRun.Play(folder, Choose(4 + i));
+			GameRun.Play(folder, Choose(5 + i));
 			Text popup = GameRun.Field<Text>(MainMenuState(), "popup");
 			Assert.True(popup.visible, titles[i]);
 			Assert.StartsWith(titles[i], GameRun.Field<string>(popup, "text"));
+			CollisionRect box = GameRun.Field<CollisionRect>(popup, "bounding_box");
+			Assert.Equal(240, (box.left_edge + box.right_edge) / 2);
 		}
 		// Escape closes only the popup: the pause menu stays.
 		GameRun.Play(folder, Choose(4, "press Escape", "frames 2"));

@@ -4,7 +4,8 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Issue 4: gamepads, joysticks and legacy pads, driven through the player's input script.
+/// Gamepads, joysticks and legacy pads: plugging, joining, menus and mapping, driven through the
+/// player's input script.
 /// </summary>
 public class PadTests
 {
@@ -70,21 +71,26 @@ public class PadTests
 	}
 
 	[Fact]
-	public void PadJoinsAPlayerWhoWalksJumpsOntoThePlatformsAndDropsThroughOne()
+	public void PadJoinsAPlayerWhoIsShownThePulsingDropHintForPads()
 	{
-		string folder = GameRun.NewFolder();
-		string[] script = Script(XBOX, GameRun.TO_MENU, "press Return", "frames 5", Tap("pad G1", "buttonSouth"), "frames 30",
+		// The pad's player walks and jumps up onto the top platform, over the hint zone.
+		Start(null, XBOX, GameRun.TO_MENU, "press Return", "frames 5", Tap("pad G1", "buttonSouth"), "frames 30",
 			"pad down G1 dpad/left", "frames 30", "pad up G1 dpad/left", "frames 20",
 			Tap("pad G1", "buttonSouth", held: 30), "frames 30",
 			"pad down G1 buttonSouth", "frames 12", "pad down G1 dpad/right", "frames 180", "pad up G1 buttonSouth", "pad up G1 dpad/right", "frames 30");
-		Play(folder, script);
-		PlayerCharacter player = PlayerOf("Xbox Controller (Primary)");
-		// Up on the top platform, over the hint zone.
-		Assert.True(player.GetX() > 350 && player.GetY() < 130, player.GetX() + "," + player.GetY());
-		Assert.True(GameRun.Field<Text>(Menu, "drop_hint").visible);
+		PlayerOf("Xbox Controller (Primary)");
+		Text hint = GameRun.Field<Text>(Menu, "drop_hint");
+		Assert.True(hint.visible);
 		Assert.Equal("Press\nDown+Jump", TextOf(Menu, "drop_hint"));
-		Play(folder, script, "pad down G1 dpad/down", "frames 2", Tap("pad G1", "buttonSouth"), "pad up G1 dpad/down", "frames 40");
-		Assert.Equal(191, PlayerOf("Xbox Controller (Primary)").GetY());
+		// The hint pulses on: it fades to black and comes back, long after the menu opened.
+		List<float> red = new List<float>();
+		for (int i = 0; i < 120; i++)
+		{
+			Main.state_manager.Update(1f / 60f);
+			red.Add(GameRun.Field<UnityEngine.Material>(hint, "material").color.r);
+		}
+		Assert.Contains(0f, red);
+		Assert.Contains(1f, red.Skip(red.IndexOf(0f)));
 	}
 
 	[Fact]

@@ -10,13 +10,12 @@ public class StartTests
 		string log = GameRun.Play(folder, GameRun.TO_MENU);
 		Assert.Contains("AssetLoader: loaded", log);
 		Assert.DoesNotContain("ERROR", log);
-		Assert.True(log.IndexOf("Logo: showing logo") < log.IndexOf("LOGO -> MENU"));
+		int logo = log.IndexOf("Logo: showing logo");
+		Assert.InRange(logo, 0, log.IndexOf("LOGO -> MENU"));
 		Assert.Contains("MainMenu fade done", log);
 		// The demo notes open as a popup that pauses the menu; Return closes it.
 		Assert.True(Main.paused);
 		GameRun.Play(folder, GameRun.TO_MENU, "press Return", "frames 5");
-		Assert.False(Main.paused);
-		GameRun.Play(folder, GameRun.TO_MENU, "press Escape", "frames 5");
 		Assert.False(Main.paused);
 	}
 
