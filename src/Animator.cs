@@ -20,9 +20,7 @@ public class Animator
 		frame_time = 1f / fps;
 		// Until something plays, the sprite shows the first frame of the default animation
 		// rather than its whole texture.
-		TileUVs[] first = anims.GetDefault();
-		if (first != null && first.Length > 0)
-			target.SetFrame(first[0]);
+		target.SetFrame(anims.GetDefault()[0]);
 	}
 
 	/// <summary>

@@ -38,15 +38,9 @@ public class Anims
 		}
 	}
 
-	/// <summary>
-	/// An unknown name logs an error and gives no frames.
-	/// </summary>
 	public TileUVs[] GetAnim(string name)
 	{
-		if (anims.ContainsKey(name))
-			return anims[name];
-		Debug.LogError("Anims: no animation " + name);
-		return new TileUVs[0];
+		return anims[name];
 	}
 
 	public TileUVs[] GetDefault()

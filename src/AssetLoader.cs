@@ -56,7 +56,7 @@ public class AssetLoader
 		{
 			start();
 		}
-		if (pending == 0 && !ready)
+		if (pending == 0)
 		{
 			Finish();
 		}

@@ -17,7 +17,6 @@ public class FontConverter
 {
 	public FontConverter(string source_folder, string dest_folder)
 	{
-		Directory.CreateDirectory(dest_folder);
 		string[] files = Directory.GetFiles(source_folder, "*.png");
 		Array.Sort(files, StringComparer.Ordinal);
 		foreach (string file in files)

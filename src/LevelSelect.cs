@@ -16,7 +16,7 @@ public class LevelSelect
 		// callback hands them to Main.level_list.
 		Settings items = new Settings();
 		items.Set( "heading", menu_settings.Get( "level select", "heading"));
-		foreach ( string level_name in Main.levels.GetNames())
+		foreach( string level_name in Main.levels.GetNames())
 		{
 			if ( level_name != "Menu")
 			{

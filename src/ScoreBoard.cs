@@ -175,7 +175,7 @@ public class ScoreBoard
 	public void RenderFinalScores()
 	{
 		grid.Render();
-		foreach ( Text heading in headings)
+		foreach( Text heading in headings)
 		{
 			heading.Render();
 		}

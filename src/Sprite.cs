@@ -135,7 +135,7 @@ public class Sprite
 	/// <summary>
 	/// Left edge of the drawn quad in pixels from x, after centring, offset and flip.
 	/// </summary>
-	internal int Left()
+	public int Left()
 	{
 		int left = offset.x - (centred ? size.x / 2 : 0);
 		return flip == FlipDir.HOR ? -(left + size.x) : left;
@@ -144,12 +144,12 @@ public class Sprite
 	/// <summary>
 	/// Top edge of the drawn quad in pixels from y.
 	/// </summary>
-	internal int Top()
+	public int Top()
 	{
 		return offset.y - (centred ? size.y / 2 : 0);
 	}
 
-	internal bool Flipped()
+	public bool Flipped()
 	{
 		return flip == FlipDir.HOR;
 	}

@@ -8,7 +8,8 @@ public class FontTests
 	[Fact]
 	public void ConvertFontsWritesAtlasAndFontDbSectionThatDrawsText()
 	{
-		// Raw font 3 px high: "A" 2 columns, the space 2 empty columns, "B" 3 columns, magenta between.
+		// Raw font 3 px high: "A" 2 columns, the space 2 empty columns, "B" 3 columns,
+		// magenta between.
 		string folder = GameRun.NewFolder("convert fonts = on\n");
 		string columns = "AA|  |BBB";
 		Texture2D raw = new Texture2D(columns.Length, 3);

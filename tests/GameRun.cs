@@ -20,7 +20,9 @@ static class GameRun
 		return path;
 	}
 
-	/// <summary>All working folders of this test run, removed when it ends.</summary>
+	/// <summary>
+	/// All working folders of this test run, removed when it ends.
+	/// </summary>
 	static readonly string folders = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
 	static GameRun()
@@ -28,7 +30,9 @@ static class GameRun
 		AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(folders, true);
 	}
 
-	/// <summary>A new working folder with the data; settings.conf gets the given lines, if any.</summary>
+	/// <summary>
+	/// A new working folder with the data; settings.conf gets the given lines, if any.
+	/// </summary>
 	public static string NewFolder(string settings = null)
 	{
 		string folder = Path.Combine(folders, Guid.NewGuid().ToString("N"));
@@ -48,7 +52,9 @@ static class GameRun
 			Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
 	}
 
-	/// <summary>Plays the script in the folder and returns the log; the player must end cleanly.</summary>
+	/// <summary>
+	/// Plays the script in the folder and returns the log; the player must end cleanly.
+	/// </summary>
 	public static string Play(string folder, params string[] script)
 	{
 		string old_dir = Directory.GetCurrentDirectory();
@@ -72,19 +78,25 @@ static class GameRun
 		return log.ToString();
 	}
 
-	/// <summary>A fresh folder, then the script.</summary>
+	/// <summary>
+	/// A fresh folder, then the script.
+	/// </summary>
 	public static string Start(string settings, params string[] script)
 	{
 		return Play(NewFolder(settings), script);
 	}
 
-	/// <summary>Reads a private field of a game object (the game shows it only on screen).</summary>
+	/// <summary>
+	/// Reads a private field of a game object (the game shows it only on screen).
+	/// </summary>
 	public static T Field<T>(object target, string name)
 	{
 		FieldInfo field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 		return (T)field.GetValue(target);
 	}
 
-	/// <summary>Frames that take the game from start to the main menu with its popup open.</summary>
+	/// <summary>
+	/// Frames that take the game from start to the main menu with its popup open.
+	/// </summary>
 	public const string TO_MENU = "frames 400";
 }

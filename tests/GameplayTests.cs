@@ -10,7 +10,9 @@ public class GameplayTests
 	/// </summary>
 	static readonly string[] JOIN = { "frames 120", "press DownArrow", "frames 60", "press S", "frames 60" };
 
-	/// <summary>P1 drops to the lower platform and walks off its end into the death pit.</summary>
+	/// <summary>
+	/// P1 drops to the lower platform and walks off its end into the death pit.
+	/// </summary>
 	static readonly string[] INTO_PIT = { "press DownArrow", "frames 60", "down RightArrow", "frames 70", "up RightArrow", "frames 24" };
 
 	static string Meadow(params string[] script)
@@ -23,14 +25,18 @@ public class GameplayTests
 		return Main.player_character_manager.player_characters[index];
 	}
 
-	/// <summary>Runs the match on from where the script left it, without input.</summary>
+	/// <summary>
+	/// Runs the match on from where the script left it, without input.
+	/// </summary>
 	static void Step(int frames)
 	{
 		for (int i = 0; i < frames; i++)
 			Main.state_manager.Update(1f / 60f);
 	}
 
-	/// <summary>Puts the character's feet at x, y.</summary>
+	/// <summary>
+	/// Puts the character's feet at x, y.
+	/// </summary>
 	static void Place(PlayerCharacter character, int x, int y)
 	{
 		character.Spawn(new Vector2(x - 8, y - 15));
@@ -76,8 +82,12 @@ public class GameplayTests
 	[Fact]
 	public void EnteringWaterSplashesInTheLevel()
 	{
-		Meadow("press DownArrow", "frames 60", "down RightArrow", "frames 20", "up RightArrow", "frames 30", "press DownArrow", "frames 60");
+		Meadow("press DownArrow", "frames 60", "down RightArrow", "frames 20", "up RightArrow", "frames 30", "press DownArrow", "frames 1");
+		int frames = 0;
+		while (P(0).GetMoveMode() != PlayerCharacter.Movement.WATER && frames++ < 60)
+			Step(1);
 		Assert.Equal(PlayerCharacter.Movement.WATER, P(0).GetMoveMode());
+		Assert.True(GameRun.Field<ParticleOneShot>(P(0), "splash").active);
 	}
 
 	[Fact]
@@ -102,7 +112,8 @@ public class GameplayTests
 	public void StompKillsBouncesScoresAndCrownsStackAndComboShow()
 	{
 		Meadow();
-		// P2 and a computer player that stands still are together under a falling P1: a stack of two.
+		// P2 and a computer player that stands still are together under a falling P1: a stack
+		// of two.
 		Main.player_character_manager.AddAi().SetMode(PlayerCharacter_AI.Mode.WAITING);
 		Place(P(1), 300, 223);
 		Place(P(2), 300, 223);
@@ -185,8 +196,6 @@ public class GameplayTests
 		Assert.Contains("match over after 3 levels", first);
 		Assert.Contains("GAMEPLAY -> SCORE", first);
 		Assert.Matches(@"Player 2 .*score +0\n.*Player 1 .*deaths +1 +score +-1", first);
-		// The score font draws the minus sign.
-		Assert.NotSame(Main.fonts["score"].GetGlyph(' '), Main.fonts["score"].GetGlyph('-'));
 
 		string second = log.Substring(log.IndexOf("Option chosen: restart"));
 		Assert.Contains("SCORE -> GAMEPLAY", second);

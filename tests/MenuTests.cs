@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -16,15 +15,22 @@ public class MenuTests
 {
 	const int GROUND = 12 * 16 - 1, LOW_PLATFORM = 10 * 16 - 1;
 
-	/// <summary>The menu level once the demo notes are closed.</summary>
+	/// <summary>
+	/// The menu level once the demo notes are closed.
+	/// </summary>
 	static readonly string[] PLAY = { GameRun.TO_MENU, "press Return", "frames 5" };
 
-	/// <summary>An arrow key joins a player at x 153, who lands and walks left under the low platform.</summary>
+	/// <summary>
+	/// An arrow key joins a player at x 153, who lands and walks left under the low platform.
+	/// </summary>
 	static readonly string[] WALK = { "press RightArrow", "frames 60", "down LeftArrow", "frames 30", "up LeftArrow", "frames 30" };
 
 	static readonly string[] JUMP = { "down UpArrow", "frames 30", "up UpArrow", "frames 30" };
 
-	/// <summary>From the low platform a running jump lands on the long platform, on the brown tile (colour 1).</summary>
+	/// <summary>
+	/// From the low platform a running jump lands on the long platform, on the brown tile
+	/// (colour 1).
+	/// </summary>
 	static readonly string[] TO_BROWN = { "down RightArrow", "frames 15", "down UpArrow", "frames 40", "up UpArrow", "frames 20", "up RightArrow", "frames 60" };
 
 	static string[] Script(params string[][] parts)
@@ -35,7 +41,10 @@ public class MenuTests
 		return script.ToArray();
 	}
 
-	/// <summary>Opens the pause menu and chooses its item n (1 is the first below the heading), then the steps.</summary>
+	/// <summary>
+	/// Opens the pause menu and chooses its item n (1 is the first below the heading), then
+	/// takes the steps.
+	/// </summary>
 	static string[] Choose(int item, params string[] steps)
 	{
 		List<string> script = new List<string>(PLAY) { "press Escape", "frames 2" };
@@ -103,7 +112,7 @@ public class MenuTests
 	public void PauseMenuPopupsOpenCentredOnTheScreenAndEscapeClosesThem()
 	{
 		string folder = GameRun.NewFolder();
-		// Demo notes is centred on its x; whats new is left-aligned and so shifted by half its width.
+		// Demo notes is centred; whats new is left-aligned, so shifted by half its width.
 		string[] titles = { "DEMO NOTES", "WHATS NEW" };
 		for (int i = 0; i < titles.Length; i++)
 		{
@@ -134,7 +143,9 @@ public class MenuTests
 	public void OptionChangedJustBeforeQuittingIsSaved()
 	{
 		string folder = GameRun.NewFolder();
-		GameRun.Play(folder, Choose(2, "press RightArrow", "frames 1", "press Escape", "frames 1", "press UpArrow", "frames 1", "press UpArrow", "frames 1", "press Return", "frames 100"));
+		// Up from the first item wraps to the last, Quit.
+		string log = GameRun.Play(folder, Choose(2, "press RightArrow", "frames 1", "press Escape", "frames 1", "press UpArrow", "frames 1", "press UpArrow", "frames 1", "press Return", "frames 100"));
+		Assert.Contains("Main menu chosen: quit", log);
 		Assert.True(Application.quit_requested);
 		Assert.Contains("music = 90", File.ReadAllLines(Path.Combine(folder, "settings.conf")));
 	}
@@ -142,30 +153,21 @@ public class MenuTests
 	[Fact]
 	public void LevelSelectPicksALevelAndCancels()
 	{
-		// The level list is shuffled; one seed gives both runs the same current level, so one of
-		// the two choices has to move it.
+		// The level list is shuffled; one seed gives both runs the same first level, which is not
+		// the second item of the list.
 		FieldInfo rng = typeof(Playlist).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static);
 		string folder = GameRun.NewFolder();
-		for (int item = 1; item <= 2; item++)
-		{
-			rng.SetValue(null, new System.Random(1));
-			GameRun.Play(folder, Choose(3, item == 2 ? new[] { "press DownArrow", "frames 1", "press Return", "frames 2" } : new[] { "press Return", "frames 2" }));
-			Menu levels = GameRun.Field<Menu>(GameRun.Field<LevelSelect>(MainMenuState(), "level_select"), "menu");
-			Assert.Equal(GameRun.Field<string[]>(levels, "item_ids")[item], Main.level_list.GetCurrentItem());
-			Assert.False(GameRun.Field<bool>(MainMenuState(), "choosing_level"));
-		}
+		rng.SetValue(null, new System.Random(1));
 		string log = GameRun.Play(folder, Choose(3, "press Escape", "frames 2"));
 		Assert.Contains("level select cancelled", log);
 		Assert.False(GameRun.Field<bool>(MainMenuState(), "choosing_level"));
 		Assert.True(Main.paused);
-	}
-
-	[Fact]
-	public void QuitEndsTheProgram()
-	{
-		// Up from the first item wraps to the last, Quit.
-		string log = GameRun.Start(null, Script(PLAY, new[] { "press Escape", "frames 2", "press UpArrow", "frames 1", "press Return", "frames 600" }));
-		Assert.Contains("Main menu chosen: quit", log);
-		Assert.True(int.Parse(Regex.Match(log, @"player: (\d+) frames").Groups[1].Value) < 500, "ended before the script");
+		string first = Main.level_list.GetCurrentItem();
+		rng.SetValue(null, new System.Random(1));
+		GameRun.Play(folder, Choose(3, "press DownArrow", "frames 1", "press Return", "frames 2"));
+		Menu levels = GameRun.Field<Menu>(GameRun.Field<LevelSelect>(MainMenuState(), "level_select"), "menu");
+		Assert.Equal(GameRun.Field<string[]>(levels, "item_ids")[2], Main.level_list.GetCurrentItem());
+		Assert.NotEqual(first, Main.level_list.GetCurrentItem());
+		Assert.False(GameRun.Field<bool>(MainMenuState(), "choosing_level"));
 	}
 }

@@ -12,7 +12,9 @@ public class PadTests
 	const string XBOX = "gamepad add G1 Xbox Controller";
 	const string STICK = "joystick add J1 Thrustmaster | T.16000M";
 
-	/// <summary>Flattens strings and string arrays into one script.</summary>
+	/// <summary>
+	/// Flattens strings and string arrays into one script.
+	/// </summary>
 	static string[] Script(params object[] parts)
 	{
 		List<string> lines = new List<string>();
@@ -30,7 +32,10 @@ public class PadTests
 
 	static string Start(string settings, params object[] parts) => GameRun.Play(GameRun.NewFolder(settings), Script(parts));
 
-	/// <summary>Holds a control of "pad ID" or "legacy N" for `held` frames, `times` times; "z -1" style controls are axes.</summary>
+	/// <summary>
+	/// Holds a control of "pad ID" or "legacy N" for `held` frames, `times` times; "z -1" style
+	/// controls are axes.
+	/// </summary>
 	static string[] Tap(string pad, string control, int times = 1, int held = 1)
 	{
 		string[] w = pad.Split(' ');
@@ -41,7 +46,10 @@ public class PadTests
 		return Enumerable.Repeat(once, times).SelectMany(l => l).ToArray();
 	}
 
-	/// <summary>Pause, Options, down to Gamepad mapping and choose it, with the pad's start, down and confirm.</summary>
+	/// <summary>
+	/// Pause, Options, down to Gamepad mapping and choose it, with the pad's start, down
+	/// and confirm.
+	/// </summary>
 	static string[] OpenMapping(string pad, string start, string down, string confirm)
 	{
 		return Script(Tap(pad, start), Tap(pad, down), Tap(pad, confirm), Tap(pad, down, 4), Tap(pad, confirm));

@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -32,6 +33,22 @@ public class StartTests
 		Assert.Equal(0.3f, GameRun.Field<float>(Main.jukebox, "volume"), 3);
 		object options = GameRun.Field<object>(GameRun.Field<object>(Main.state_manager, "state"), "options_menu");
 		Assert.Equal("Music <30>", GameRun.Field<string>(GameRun.Field<Text[]>(options, "text_items")[1], "text"));
+	}
+
+	[Fact]
+	public void GlobalErrorShowsTheMessageAndEscapeQuits()
+	{
+		GameRun.Start(null, "frames 30");
+		Main.GlobalError("no level");
+		State error = GameRun.Field<State>(Main.state_manager, "state");
+		Assert.IsType<ErrorScreen>(error);
+		Assert.Equal("Error: no level", GameRun.Field<string>(GameRun.Field<Text>(error, "message"), "text"));
+		Input.PressKey(KeyCode.Escape);
+		Main.state_manager.ProcessInput();
+		for (int i = 0; i < 60; i++)
+			Main.state_manager.Update(1f / 60f);
+		Assert.IsType<Quit>(GameRun.Field<State>(Main.state_manager, "state"));
+		Assert.True(Application.quit_requested);
 	}
 
 	[Fact]
