@@ -1,4 +1,5 @@
-// Plain stand-in for Unity's Addressables asset system: loads the file at the address (a path under the working directory) on the player's next frame.
+// Plain stand-in for Unity's Addressables asset system: loads the file at the address (a path
+// under the working directory) on the player's next frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,19 +9,25 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
 	public enum AsyncOperationStatus { None, Succeeded, Failed }
 
-	/// <summary>The shared state of one load; handles are views of it.</summary>
+	/// <summary>
+	/// The shared state of one load; handles are views of it.
+	/// </summary>
 	internal class AssetOperation
 	{
 		public string address;
-		public Type type;
 		public object result;
 		public AsyncOperationStatus status;
-		/// <summary>The Completed handlers, and what calls them with the handle.</summary>
+		/// <summary>
+		/// The Completed handlers, and what calls them with the handle.
+		/// </summary>
 		public Delegate completed;
 		public Action fire_completed;
 	}
 
-	/// <summary>Handle to one load. Completed fires on the frame the load finishes, or at once when subscribed after that.</summary>
+	/// <summary>
+	/// Handle to one load. Completed fires on the frame the load finishes, or at once when
+	/// subscribed after that.
+	/// </summary>
 	public struct AsyncOperationHandle<T>
 	{
 		internal AssetOperation op;
@@ -32,7 +39,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
 		public event Action<AsyncOperationHandle<T>> Completed
 		{
-			add {
+			add
+			{
 				if (op.status != AsyncOperationStatus.None) value(this);
 				else op.completed = Delegate.Combine(op.completed, value);
 			}
@@ -47,44 +55,56 @@ namespace UnityEngine.AddressableAssets
 	{
 		static readonly List<AssetOperation> pending = new List<AssetOperation>();
 
-		/// <summary>Queues a load of the file at <paramref name="address"/>; it completes in the next CompletePending.</summary>
+		/// <summary>
+		/// Queues a load of the file at <paramref name="address"/>; it completes in the next
+		/// CompletePending.
+		/// </summary>
 		public static AsyncOperationHandle<T> LoadAssetAsync<T>(string address)
 		{
-			var op = new AssetOperation { address = address, type = typeof(T) };
+			var op = new AssetOperation { address = address };
 			var handle = new AsyncOperationHandle<T>(op);
 			op.fire_completed = () => ((Action<AsyncOperationHandle<T>>)op.completed)?.Invoke(handle);
 			pending.Add(op);
 			return handle;
 		}
 
-		/// <summary>Drops the handle; a load not yet done is cancelled and never completes.</summary>
+		/// <summary>
+		/// Drops the handle; a load not yet done is cancelled and never completes.
+		/// </summary>
 		public static void Release<T>(AsyncOperationHandle<T> handle) { pending.Remove(handle.op); }
 
-		/// <summary>Finishes every load queued before this call and runs their Completed handlers. The player calls it before each Update.</summary>
+		/// <summary>
+		/// Finishes every load queued before this call and runs their Completed handlers. The
+		/// player calls it before each Update.
+		/// </summary>
 		internal static void CompletePending()
 		{
 			var ops = pending.ToArray();
 			pending.Clear();
-			foreach (var op in ops) {
-				try {
+			foreach (var op in ops)
+			{
+				try
+				{
 					op.result = Read(op.address);
-				} catch (Exception e) when (e is IOException || e is InvalidDataException || e is FormatException) {
-					Debug.LogError("Addressables: can't load " + op.address + ": " + e.Message);
 				}
-				if (op.result != null && !op.type.IsInstanceOfType(op.result)) {
-					Debug.LogError("Addressables: " + op.address + " is a " + op.result.GetType().Name + ", not a " + op.type.Name);
-					op.result = null;
+				catch (Exception e)
+				{
+					Debug.LogError("Addressables: can't load " + op.address + ": " + e.Message);
 				}
 				op.status = op.result != null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
 				op.fire_completed();
 			}
 		}
 
-		/// <summary>The asset in the file, by extension: .txt TextAsset, .png Texture2D, .wav AudioClip, .mat Material.</summary>
+		/// <summary>
+		/// The asset in the file, by extension: .txt TextAsset, .png Texture2D, .wav AudioClip,
+		/// .mat Material.
+		/// </summary>
 		static Object Read(string address)
 		{
 			string name = Path.GetFileNameWithoutExtension(address);
-			switch (Path.GetExtension(address).ToLowerInvariant()) {
+			switch (Path.GetExtension(address).ToLowerInvariant())
+			{
 			case ".txt":
 				return new TextAsset(File.ReadAllText(address)) { name = name };
 			case ".png":
@@ -92,40 +112,11 @@ namespace UnityEngine.AddressableAssets
 				if (!tex.LoadImage(File.ReadAllBytes(address))) throw new InvalidDataException("not an image");
 				return tex;
 			case ".wav":
-				return ReadWavHeader(address);
+				return new AudioClip { name = name };
 			case ".mat":
 				return Material.Load(address);
 			}
 			throw new InvalidDataException("unknown asset type");
-		}
-
-		/// <summary>Channels, frequency and sample count from a RIFF/WAVE file's fmt and data chunks.</summary>
-		static AudioClip ReadWavHeader(string path)
-		{
-			using var reader = new BinaryReader(File.OpenRead(path));
-			if (new string(reader.ReadChars(4)) != "RIFF") throw new InvalidDataException("not a RIFF file");
-			reader.ReadInt32();
-			if (new string(reader.ReadChars(4)) != "WAVE") throw new InvalidDataException("not a WAVE file");
-			var clip = new AudioClip { name = Path.GetFileNameWithoutExtension(path) };
-			int block_align = 0;
-			while (reader.BaseStream.Position + 8 <= reader.BaseStream.Length) {
-				string id = new string(reader.ReadChars(4));
-				int size = reader.ReadInt32();
-				long next = reader.BaseStream.Position + size + (size & 1);
-				if (id == "fmt ") {
-					reader.ReadInt16();
-					clip.channels = reader.ReadInt16();
-					clip.frequency = reader.ReadInt32();
-					reader.ReadInt32();
-					block_align = reader.ReadInt16();
-				} else if (id == "data") {
-					if (block_align == 0) throw new InvalidDataException("data chunk before fmt chunk");
-					clip.samples = size / block_align;
-					return clip;
-				}
-				reader.BaseStream.Position = next;
-			}
-			throw new InvalidDataException("no data chunk");
 		}
 	}
 }

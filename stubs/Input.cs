@@ -12,18 +12,26 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> went_down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> release_after_frame = new HashSet<KeyCode>();
 
-		/// <summary>Legacy axis values by name, e.g. "Joy1B0" = 1.</summary>
+		/// <summary>
+		/// Legacy axis values by name, e.g. "Joy1B0" = 1.
+		/// </summary>
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
-		/// <summary>Names by joystick number - 1; "" for an empty slot, as Unity reports it.</summary>
+		/// <summary>
+		/// Names by joystick number - 1; "" for an empty slot, as Unity reports it.
+		/// </summary>
 		static readonly List<string> joystick_names = new List<string>();
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 
-		/// <summary>True only on the frame the key went down.</summary>
+		/// <summary>
+		/// True only on the frame the key went down.
+		/// </summary>
 		public static bool GetKeyDown(KeyCode key) => went_down.Contains(key);
 
-		/// <summary>Unconfigured names read 0 instead of throwing.</summary>
+		/// <summary>
+		/// Unconfigured names read 0 instead of throwing.
+		/// </summary>
 		public static float GetAxis(string axis_name) => axes.TryGetValue(axis_name, out float v) ? v : 0f;
 
 		public static string[] GetJoystickNames() => joystick_names.ToArray();
@@ -36,7 +44,9 @@ namespace UnityEngine
 				went_down.Add(key);
 		}
 
-		/// <summary>Down for the next frame only, then up.</summary>
+		/// <summary>
+		/// Down for the next frame only, then up.
+		/// </summary>
 		internal static void PressKey(KeyCode key)
 		{
 			held.Add(key);
@@ -44,7 +54,9 @@ namespace UnityEngine
 			release_after_frame.Add(key);
 		}
 
-		/// <summary>No keys held, no legacy pads.</summary>
+		/// <summary>
+		/// No keys held, no legacy pads.
+		/// </summary>
 		internal static void Reset()
 		{
 			held.Clear();
@@ -54,7 +66,9 @@ namespace UnityEngine
 			joystick_names.Clear();
 		}
 
-		/// <summary>Called by the player after each frame.</summary>
+		/// <summary>
+		/// Called by the player after each frame.
+		/// </summary>
 		internal static void EndFrame()
 		{
 			went_down.Clear();
@@ -63,7 +77,9 @@ namespace UnityEngine
 			release_after_frame.Clear();
 		}
 
-		/// <summary>Plugs a legacy pad into joystick slot number (1-8).</summary>
+		/// <summary>
+		/// Plugs a legacy pad into joystick slot number (1-8).
+		/// </summary>
 		internal static void SetJoystick(int number, string name)
 		{
 			while (joystick_names.Count < number)
@@ -77,7 +93,9 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Sets "Joy{number}{control}" (control like "B3" or "A0"); only for a plugged-in pad.</summary>
+		/// <summary>
+		/// Sets "Joy{number}{control}" (control like "B3" or "A0"); only for a plugged-in pad.
+		/// </summary>
 		internal static bool SetJoystickAxis(int number, string control, float value)
 		{
 			if (number < 1 || number > joystick_names.Count || joystick_names[number - 1] == "")
@@ -87,7 +105,9 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Only the keys src reads (so only these are script key names); Mouse0..2 stay consecutive.</summary>
+	/// <summary>
+	/// Only the keys src reads (so only these are script key names); Mouse0..2 stay consecutive.
+	/// </summary>
 	public enum KeyCode
 	{
 		A, C, D, F, G, H, J, L, P, Q, R, S, W, Y,

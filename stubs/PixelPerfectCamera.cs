@@ -1,7 +1,10 @@
-// Plain stand-in for URP 2D's PixelPerfectCamera: it keeps its settings; there is no renderer to apply them.
+// Plain stand-in for URP 2D's PixelPerfectCamera: it keeps its settings; there is no renderer to
+// apply them.
 namespace UnityEngine.Experimental.Rendering.Universal
 {
-	/// <summary>Starts at the 480 by 270 reference resolution the game's scene used.</summary>
+	/// <summary>
+	/// Starts at the 480 by 270 reference resolution the game's scene used.
+	/// </summary>
 	public class PixelPerfectCamera : MonoBehaviour
 	{
 		public int refResolutionX { get; set; } = 480;

@@ -4,14 +4,14 @@
 // Input script, one command a line; blank lines and lines starting with # are ignored.
 // Commands take effect between frames; the state they set holds until changed.
 //   frames N                  run N frames (Time.deltaTime = 1/60)
-//   down KEY | up KEY         hold / release a key (UnityEngine.KeyCode name, e.g. Return, LeftArrow, W)
+//   down KEY | up KEY         hold / release a key (UnityEngine.KeyCode name, e.g. Return,
+//                             LeftArrow, W)
 //   press KEY                 key down for exactly the next frame, then up
 //   mouse down|up left|right|middle
 //   screen W H                window size (default 1920 1080)
 //   gamepad add ID NAME...    plug in a gamepad; ID is any word naming it in the script
-//   joystick add ID MANUFACTURER | PRODUCT [buttons N]
-//                             plug in a joystick: hat/*, stick/*, rz, z, trigger, button2..buttonN
-//                             (N defaults to 12)
+//   joystick add ID MANUFACTURER | PRODUCT
+//                             plug in a joystick: hat/*, stick/*, rz, z, trigger, button2..button12
 //   gamepad remove ID | joystick remove ID
 //                             unplug it; adding the same ID again plugs the same device back in
 //                             (same deviceId; any NAME given then is ignored)
@@ -21,7 +21,8 @@
 //   pad axis ID PATH VALUE    set a control's value, e.g. `pad axis J1 rz -1`
 //   legacy add NUMBER NAME... plug a legacy Input Manager pad into joystick slot NUMBER (1-8);
 //                             it is read through Input.GetAxis("Joy<NUMBER>A<i>"/"Joy<NUMBER>B<i>")
-//                             and named in Input.GetJoystickNames() (used with `force input = legacy`)
+//                             and named in Input.GetJoystickNames() (used with
+//                             `force input = legacy`)
 //   legacy remove NUMBER
 //   legacy down NUMBER B<i> | legacy up NUMBER B<i>
 //                             hold / release legacy button i (0-19) of a plugged-in legacy pad
@@ -50,7 +51,9 @@ public static class Player
 	static MethodInfo update;
 	static int frames;
 
-	/// <summary>Script pads by their ID word.</summary>
+	/// <summary>
+	/// Script pads by their ID word.
+	/// </summary>
 	static readonly Dictionary<string, InputDevice> pads = new Dictionary<string, InputDevice>();
 
 	static int Main(string[] args)
@@ -120,10 +123,11 @@ public static class Player
 		frames++;
 	}
 
-	/// <summary>Carries out one script command; false if it is not understood.</summary>
+	/// <summary>
+	/// Carries out one script command; false if it is not understood.
+	/// </summary>
 	static bool Command(string[] w)
 	{
-		string rest(int from) => string.Join(" ", w, from, w.Length - from);
 		switch (w[0])
 		{
 			case "frames":
@@ -172,17 +176,13 @@ public static class Player
 				if (!pads.TryGetValue(w[2], out InputDevice device))
 				{
 					if (w[0] == "gamepad")
-						device = new Gamepad(rest(3));
+						device = new Gamepad(string.Join(" ", w, 3, w.Length - 3));
 					else
 					{
-						int buttons = 12;
-						int end = w.Length;
-						if (w.Length > 5 && w[w.Length - 2] == "buttons" && int.TryParse(w[w.Length - 1], out buttons))
-							end -= 2;
-						string[] names = string.Join(" ", w, 3, end - 3).Split('|');
+						string[] names = string.Join(" ", w, 3, w.Length - 3).Split('|');
 						if (names.Length != 2)
 							return false;
-						device = new Joystick(names[0].Trim(), names[1].Trim(), buttons);
+						device = new Joystick(names[0].Trim(), names[1].Trim());
 					}
 					pads[w[2]] = device;
 				}
@@ -208,7 +208,7 @@ public static class Player
 				switch (w[1])
 				{
 					case "add":
-						Input.SetJoystick(number, w.Length > 3 ? rest(3) : "Legacy Pad " + number);
+						Input.SetJoystick(number, w.Length > 3 ? string.Join(" ", w, 3, w.Length - 3) : "Legacy Pad " + number);
 						return true;
 					case "remove":
 						Input.SetJoystick(number, "");
@@ -225,7 +225,9 @@ public static class Player
 		return false;
 	}
 
-	/// <summary>True for "B0".."B19" or "A0".."A7".</summary>
+	/// <summary>
+	/// True for "B0".."B19" or "A0".."A7".
+	/// </summary>
 	static bool LegacyControl(string control, char kind, int count)
 	{
 		return control.Length > 1 && control[0] == kind && int.TryParse(control.Substring(1), out int i) && i >= 0 && i < count && control == kind.ToString() + i;

@@ -1,4 +1,5 @@
-// Plain stand-in for Steamworks.NET's SteamManager script: there is no Steam client here, so it is never initialised.
+// Plain stand-in for Steamworks.NET's SteamManager script: there is no Steam client here, so it is
+// never initialised.
 using UnityEngine;
 
 public class SteamManager : MonoBehaviour

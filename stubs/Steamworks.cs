@@ -1,7 +1,10 @@
-// Plain stand-in for Steamworks.NET (compile-only: there is no Steam client here, and SteamManager.Initialized is false).
+// Plain stand-in for Steamworks.NET (compile-only: there is no Steam client here, and
+// SteamManager.Initialized is false).
 namespace Steamworks
 {
-	/// <summary>Registration of a Steam callback; nothing ever dispatches it here.</summary>
+	/// <summary>
+	/// Registration of a Steam callback; nothing ever dispatches it here.
+	/// </summary>
 	public class Callback<T>
 	{
 		public delegate void DispatchDelegate(T param);

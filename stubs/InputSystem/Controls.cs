@@ -25,7 +25,9 @@ namespace UnityEngine.InputSystem
 			return child;
 		}
 
-		/// <summary>Walks a "a/b" path through the children (names ignore case); null if missing.</summary>
+		/// <summary>
+		/// Walks a "a/b" path through the children (names ignore case); null if missing.
+		/// </summary>
 		public InputControl TryGetChildControl(string path)
 		{
 			InputControl control = this;
@@ -38,7 +40,9 @@ namespace UnityEngine.InputSystem
 			return control;
 		}
 
-		/// <summary>Sets every value control under this one back to rest (used on unplug).</summary>
+		/// <summary>
+		/// Sets every value control under this one back to rest (used on unplug).
+		/// </summary>
 		internal void Release()
 		{
 			if (this is Controls.AxisControl axis)
@@ -47,7 +51,9 @@ namespace UnityEngine.InputSystem
 				child.Release();
 		}
 
-		/// <summary>As Unity logs a device (only devices are logged): "Gamepad:/XboxController".</summary>
+		/// <summary>
+		/// As Unity logs a device (only devices are logged): "Gamepad:/XboxController".
+		/// </summary>
 		public override string ToString() => GetType().Name + ":/" + name;
 	}
 
@@ -62,7 +68,9 @@ namespace UnityEngine.InputSystem.Controls
 {
 	public class AxisControl : InputControl<float>
 	{
-		/// <summary>Set by the player's input script between frames.</summary>
+		/// <summary>
+		/// Set by the player's input script between frames.
+		/// </summary>
 		internal float value;
 		internal AxisControl(string name) : base(name) { }
 		public override float ReadValue() => value;
@@ -71,11 +79,15 @@ namespace UnityEngine.InputSystem.Controls
 	public class ButtonControl : AxisControl
 	{
 		internal ButtonControl(string name) : base(name) { }
-		/// <summary>Unity's default press point is 0.5.</summary>
+		/// <summary>
+		/// Unity's default press point is 0.5.
+		/// </summary>
 		public bool isPressed => ReadValue() >= 0.5f;
 	}
 
-	/// <summary>A keyboard key (or mouse button) read from the one key state that legacy Input shares.</summary>
+	/// <summary>
+	/// A keyboard key (or mouse button) read from the one key state that legacy Input shares.
+	/// </summary>
 	public class KeyControl : ButtonControl
 	{
 		internal readonly KeyCode key;

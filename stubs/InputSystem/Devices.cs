@@ -12,7 +12,9 @@ namespace UnityEngine.InputSystem
 	{
 		static int next_id = 1;
 
-		/// <summary>Given once; a device that is unplugged and plugged back keeps it.</summary>
+		/// <summary>
+		/// Given once; a device that is unplugged and plugged back keeps it.
+		/// </summary>
 		public int deviceId { get; }
 		public InputDeviceDescription description { get; }
 
@@ -31,7 +33,9 @@ namespace UnityEngine.InputSystem
 				Add(new ButtonControl(n));
 		}
 
-		/// <summary>A group such as "dpad" with left/right/up/down buttons.</summary>
+		/// <summary>
+		/// A group such as "dpad" with left/right/up/down buttons.
+		/// </summary>
 		internal void AddDirections(string group_name)
 		{
 			InputControl group = Add(new InputControl(group_name));
@@ -58,20 +62,24 @@ namespace UnityEngine.InputSystem
 	{
 		public static ReadOnlyArray<Joystick> all => new ReadOnlyArray<Joystick>(InputSystem.devices.OfType<Joystick>().ToArray());
 
-		/// <summary>Children: hat/*, stick/*, the rz and z axes, trigger, then button2..button{buttons}.</summary>
-		internal Joystick(string manufacturer, string product, int buttons) : base(product, manufacturer, product)
+		/// <summary>
+		/// Children: hat/*, stick/*, the rz and z axes, trigger, then button2..button12.
+		/// </summary>
+		internal Joystick(string manufacturer, string product) : base(product, manufacturer, product)
 		{
 			AddDirections("hat");
 			AddDirections("stick");
 			Add(new AxisControl("rz"));
 			Add(new AxisControl("z"));
 			AddButtons("trigger");
-			for (int i = 2; i <= buttons; i++)
+			for (int i = 2; i <= 12; i++)
 				AddButtons("button" + i);
 		}
 	}
 
-	/// <summary>The keys src reads; each reads the key state shared with legacy Input.</summary>
+	/// <summary>
+	/// The keys src reads; each reads the key state shared with legacy Input.
+	/// </summary>
 	public class Keyboard : InputDevice
 	{
 		public static Keyboard current { get; } = new Keyboard();

@@ -6,25 +6,29 @@ using System.Collections.Generic;
 
 namespace UnityEngine.InputSystem
 {
-	/// <summary>Only the changes the player raises.</summary>
+	/// <summary>
+	/// Only the changes the player raises.
+	/// </summary>
 	public enum InputDeviceChange { Added, Removed }
 
 	public static class InputSystem
 	{
-		/// <summary>Raised on the main thread between frames, by the player.</summary>
+		/// <summary>
+		/// Raised on the main thread between frames, by the player.
+		/// </summary>
 		public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
 
-		/// <summary>Plugged-in gamepads and joysticks, in the order they were added.</summary>
+		/// <summary>
+		/// Plugged-in gamepads and joysticks, in the order they were added.
+		/// </summary>
 		internal static readonly List<InputDevice> devices = new List<InputDevice>();
 
-		static readonly List<(InputDevice, InputDeviceChange)> queued = new List<(InputDevice, InputDeviceChange)>();
+		static readonly List<KeyValuePair<InputDevice, InputDeviceChange>> queued = new List<KeyValuePair<InputDevice, InputDeviceChange>>();
 
 		internal static void AddDevice(InputDevice device)
 		{
-			if (devices.Contains(device))
-				return;
 			devices.Add(device);
-			queued.Add((device, InputDeviceChange.Added));
+			queued.Add(new KeyValuePair<InputDevice, InputDeviceChange>(device, InputDeviceChange.Added));
 		}
 
 		internal static void RemoveDevice(InputDevice device)
@@ -32,10 +36,12 @@ namespace UnityEngine.InputSystem
 			if (!devices.Remove(device))
 				return;
 			device.Release();
-			queued.Add((device, InputDeviceChange.Removed));
+			queued.Add(new KeyValuePair<InputDevice, InputDeviceChange>(device, InputDeviceChange.Removed));
 		}
 
-		/// <summary>No devices plugged in, no listeners, no changes queued.</summary>
+		/// <summary>
+		/// No devices plugged in, no listeners, no changes queued.
+		/// </summary>
 		internal static void Reset()
 		{
 			onDeviceChange = null;
@@ -43,20 +49,24 @@ namespace UnityEngine.InputSystem
 			queued.Clear();
 		}
 
-		/// <summary>Raises the changes made since the last frame, oldest first.</summary>
+		/// <summary>
+		/// Raises the changes made since the last frame, oldest first.
+		/// </summary>
 		internal static void RaiseQueued()
 		{
 			var changes = queued.ToArray();
 			queued.Clear();
-			foreach (var (device, change) in changes)
-				onDeviceChange?.Invoke(device, change);
+			foreach (var change in changes)
+				onDeviceChange?.Invoke(change.Key, change.Value);
 		}
 	}
 }
 
 namespace UnityEngine.InputSystem.Layouts
 {
-	/// <summary>What the device reports about itself; the devices never give null strings.</summary>
+	/// <summary>
+	/// What the device reports about itself; the devices never give null strings.
+	/// </summary>
 	public struct InputDeviceDescription
 	{
 		public string manufacturer { get; internal set; }

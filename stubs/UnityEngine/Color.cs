@@ -15,7 +15,9 @@ namespace UnityEngine
 		public static Color black { get { return new Color(0, 0, 0, 1); } }
 		public static Color green { get { return new Color(0, 1, 0, 1); } }
 
-		/// <summary>t is clamped to 0..1.</summary>
+		/// <summary>
+		/// t is clamped to 0..1.
+		/// </summary>
 		public static Color Lerp(Color a, Color b, float t)
 		{
 			t = t < 0 ? 0 : t > 1 ? 1 : t;

@@ -1,4 +1,5 @@
-// Plain stand-in for UnityEngine.Mathf and UnityEngine.Random, with Unity's rules (Sign(0) is 1, Range ends).
+// Plain stand-in for UnityEngine.Mathf and UnityEngine.Random, with Unity's rules (Sign(0) is 1,
+// Range ends).
 namespace UnityEngine
 {
 	public struct Mathf
@@ -8,7 +9,9 @@ namespace UnityEngine
 		public static float Sin(float f) { return (float)System.Math.Sin(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 
-		/// <summary>1 for f >= 0 (including 0 and -0), else -1; unlike System.Math.Sign.</summary>
+		/// <summary>
+		/// 1 for f >= 0 (including 0 and -0), else -1; unlike System.Math.Sign.
+		/// </summary>
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 	}
 
@@ -16,7 +19,9 @@ namespace UnityEngine
 	{
 		static readonly System.Random rng = new System.Random();
 
-		/// <summary>min inclusive, max exclusive; min when they are equal; (max, min] when max is smaller.</summary>
+		/// <summary>
+		/// min inclusive, max exclusive; min when they are equal; (max, min] when max is smaller.
+		/// </summary>
 		public static int Range(int min, int max)
 		{
 			if (min < max) return rng.Next(min, max);
@@ -24,7 +29,9 @@ namespace UnityEngine
 			return min;
 		}
 
-		/// <summary>Both ends inclusive; min greater than max is allowed.</summary>
+		/// <summary>
+		/// Both ends inclusive; min greater than max is allowed.
+		/// </summary>
 		public static float Range(float min, float max)
 		{
 			float t = rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);

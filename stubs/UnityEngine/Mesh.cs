@@ -1,9 +1,12 @@
-// Plain stand-in for UnityEngine.Mesh and UnityEngine.Graphics. No renderer: DrawMesh keeps the frame's draw calls and draws nothing.
+// Plain stand-in for UnityEngine.Mesh and UnityEngine.Graphics. No renderer: DrawMesh keeps the
+// meshes of the frame's draw calls and draws nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>Vertex, UV and triangle arrays; setters and getters copy, as in Unity.</summary>
+	/// <summary>
+	/// Vertex, UV and triangle arrays; setters and getters copy, as in Unity.
+	/// </summary>
 	public sealed class Mesh : Object
 	{
 		Vector3[] vertices_data = new Vector3[0];
@@ -29,26 +32,27 @@ namespace UnityEngine
 
 	public static class Graphics
 	{
-		/// <summary>One DrawMesh call: the mesh and material as given (read later, as Unity does at render time) and the transform at call time.</summary>
+		/// <summary>
+		/// One DrawMesh call: only the mesh is kept.
+		/// </summary>
 		internal struct DrawCall
 		{
 			public Mesh mesh;
-			public Matrix4x4 matrix;
-			public Material material;
-			public int layer;
 		}
 
-		/// <summary>The draw calls of the current frame; the player clears it before each Update.</summary>
+		/// <summary>
+		/// The draw calls of the current frame; the player clears it before each Update.
+		/// </summary>
 		internal static readonly List<DrawCall> frame_draws = new List<DrawCall>();
 
 		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer)
 		{
-			DrawMesh(mesh, Matrix4x4.TRS(position, rotation, new Vector3(1, 1, 1)), material, layer);
+			frame_draws.Add(new DrawCall { mesh = mesh });
 		}
 
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
 		{
-			frame_draws.Add(new DrawCall { mesh = mesh, matrix = matrix, material = material, layer = layer });
+			frame_draws.Add(new DrawCall { mesh = mesh });
 		}
 	}
 }

@@ -4,7 +4,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-	/// <summary>Log lines go to standard output.</summary>
+	/// <summary>
+	/// Log lines go to standard output.
+	/// </summary>
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Out.WriteLine(message); }
@@ -13,7 +15,9 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		/// <summary>Set by the player before each frame.</summary>
+		/// <summary>
+		/// Set by the player before each frame.
+		/// </summary>
 		public static float deltaTime { get; internal set; }
 	}
 
@@ -25,10 +29,14 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		/// <summary>Set by Quit; the player ends after the frame in which it was set.</summary>
+		/// <summary>
+		/// Set by Quit; the player ends after the frame in which it was set.
+		/// </summary>
 		internal static bool quit_requested;
 
-		/// <summary>"Assets" under the working directory, as Unity's project data folder.</summary>
+		/// <summary>
+		/// "Assets" under the working directory, as Unity's project data folder.
+		/// </summary>
 		public static string dataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Assets"); } }
 
 		public static void Quit() { quit_requested = true; }
