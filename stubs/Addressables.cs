@@ -112,6 +112,7 @@ namespace UnityEngine.AddressableAssets
 				if (!tex.LoadImage(File.ReadAllBytes(address))) throw new InvalidDataException("not an image");
 				return tex;
 			case ".wav":
+				if (!File.Exists(address)) throw new FileNotFoundException("no such file", address);
 				return new AudioClip { name = name };
 			case ".mat":
 				return Material.Load(address);
