@@ -142,6 +142,12 @@ public class ControlPad
                 SetPressed(player_controller, PlayerController.Button.JUMP, GetDown(jump_variants));
                 player_controller.SetPressed(PlayerController.Button.DROP, false);
             }
+
+            // The right-hand player lets go of everything while the pad is not split.
+            player_controller_righthand.SetPressed(PlayerController.Button.LEFT, false);
+            player_controller_righthand.SetPressed(PlayerController.Button.RIGHT, false);
+            player_controller_righthand.SetPressed(PlayerController.Button.JUMP, false);
+            player_controller_righthand.SetPressed(PlayerController.Button.DROP, false);
         }
         else
         {

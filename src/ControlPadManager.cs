@@ -21,6 +21,8 @@ public class ControlPadManager
 
     public bool disconnected = false;
 
+    private System.Action<InputDevice, InputDeviceChange> device_change;
+
     public ControlPadManager(bool legacy, PlayerControllerManager player_controller_manager, ControlPadMapper controlpad_mapper, Callback connected_callback = null, Callback disconnected_callback = null)
     {
         this.controlpad_mapper = controlpad_mapper;
@@ -43,6 +45,7 @@ public class ControlPadManager
 
     public void Destroy()
     {
+        InputSystem.onDeviceChange -= device_change;
     }
 
     private void InitialiseLegacyDevices()
@@ -56,8 +59,8 @@ public class ControlPadManager
 
     private void InitialiseInputSystemDevices()
     {
-        // This handler is never removed.
-        InputSystem.onDeviceChange +=
+        // Destroy removes this handler.
+        InputSystem.onDeviceChange += device_change =
             (device, change) =>
             {
                 switch (change)

@@ -173,6 +173,7 @@ public class ControlPadMapper
 
 	public void Destroy()
 	{
+		background.Destroy();
 		diagram_bg.Destroy();
 		diagram_functions.Destroy();
 		// This starts at 1 because slot 0 (NONE) never gets a highlight.
@@ -279,6 +280,7 @@ public class ControlPadMapper
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			CancelConfigure();
+			return;
 		}
 		// The hold timer restarts whenever the pressed input is released or changes. This means
 		// one input must stay down for the whole hold time.
@@ -332,6 +334,7 @@ public class ControlPadMapper
 			SaveMapping();
 			LoadMapping(joystick);
 			mode = Mode.TEST;
+			remap_stage = ControlPad.Control.NONE;
 			UpdateTest();
 		}
 		else

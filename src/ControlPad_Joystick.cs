@@ -101,7 +101,7 @@ public class ControlPad_Joystick : ControlPad, IMappableControlPad
 	private bool TryAddOriginalAxisControl(string generic_name, string unity_path)
 	{
 		InputControl inputControl = joystick_device.TryGetChildControl(unity_path);
-		if (inputControl == null && !(inputControl is AxisControl))
+		if (inputControl == null || !(inputControl is AxisControl))
 		{
 			return false;
 		}

@@ -199,8 +199,9 @@ public class ControlPad_Legacy : ControlPad, IMappableControlPad
 	{
 		string[] joystickNames = Input.GetJoystickNames();
 		product = "Unknown Gamepad";
-		// Unity may report fewer names than indices, and then the placeholder name is kept.
-		if (index < joystickNames.Length)
+		// Unity may report fewer names than indices, or an empty name, and then the placeholder
+		// name is kept.
+		if (index < joystickNames.Length && joystickNames[index] != "")
 		{
 			product = joystickNames[index];
 		}

@@ -45,9 +45,8 @@ public class GameLevel {
       this.themes = themes;
       springs = new List<Spring>();
       load_callback = callback;
-      // Only an empty string skips the load. A null level_name, which is the default, still
-      // reaches LoadLevel.
-      if (level_name != "") {
+      // A null or empty level_name, the default, skips the load.
+      if (!string.IsNullOrEmpty(level_name)) {
          LoadLevel(level_name);
       }
    }
@@ -194,7 +193,7 @@ public class GameLevel {
                   break;
                case BlockProperties.Type.SPRING_BOUNCE: 
                case BlockProperties.Type.SPRING_BOUNCE_SOLID: 
-                  if (tile_level == null)
+                  if (levels.Get(level_name, "type").ToLower() == "bitmap")
                      continue;
                   TileUVs uvs = tile_level.GetTileUVs(x, y);
                   // Bounce springs reuse the tileset tile at their own cell, which is only loaded

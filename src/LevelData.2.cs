@@ -59,6 +59,7 @@ public class LevelData {
    private void init(int width, int height) {
       this.height = height;
       this.width = width;
+      right_edge = width;
       array = new BlockType[height][];
       for (int y = 0; y < height; y += 1) {
          array[y] = new BlockType[width];

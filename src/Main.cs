@@ -43,7 +43,7 @@ public class Main : MonoBehaviour
     public const int TOP_SPACE = 5; // In tiles
     public const int TOP_EDGE_PX = -80; // For positioning the top edge of the screen (used in start screen because of title clamping)
     public const float TILE_SIZE = 1f;
-    public const float PIXEL_SIZE = 0f;
+    public const float PIXEL_SIZE = 0.0625f;
     public const float SCREEN_WIDTH = 30f;
     public const float SCREEN_HEIGHT = 17f;
     public const float SCREEN_RIGHT_EDGE = 30f;

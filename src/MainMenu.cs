@@ -163,6 +163,10 @@ public class MainMenu : global::State
 		start_portal.Destroy();
 		start_portal_other_half.Destroy();
 		portal.Destroy();
+		for ( int i=0; i<ready_gems.Length; i++)
+		{
+			ready_gems[i].Destroy();
+		}
 		level_select.Destroy();
 
 		title.Destroy();

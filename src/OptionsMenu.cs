@@ -21,6 +21,8 @@ public class OptionsMenu : Menu {
 					    Settings option_settings, OptionChanged option_changed_callback=null, Font p_font=null) :
 					   base( menu_item_names, item_chosen_callback, p_font ) {
 
+		callback = option_changed_callback;
+
 		// Indexed like item_ids; slot 0 (heading) is never filled and stays invalid.
 		options_data = new OptionsData[ item_ids.Length ];
 		for ( int i=1; i<item_ids.Length; i++) {
@@ -124,6 +126,9 @@ public class OptionsMenu : Menu {
 
 		// The value is saved immediately on every change, not when the menu closes.
 		Main.settings.Set( item_ids[index] , value, true );
+		if (callback!=null) {
+			callback( item_ids[index] );
+		}
 	}
 
 	public void ReloadOptions() {

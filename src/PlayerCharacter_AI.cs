@@ -144,29 +144,34 @@ public class PlayerCharacter_AI : PlayerCharacter
                 break;
             case "very hard":
                 Debug_Log("Difficulty: VERY HARD");
+                difficulty = Difficulty.VERY_HARD;
                 reaction_time = 0.05f;
                 break;
             case "hard":
                 Debug_Log("Difficulty: HARD");
+                difficulty = Difficulty.HARD;
                 reaction_time = 0.25f;
                 break;
             case "normal":
                 Debug_Log("Difficulty: NORMAL");
+                difficulty = Difficulty.NORMAL;
                 reaction_time = 0.6f;
                 break;
             case "easy":
                 Debug_Log("Difficulty: EASY");
+                difficulty = Difficulty.EASY;
                 reaction_time = 1;
                 confused_frequency = 5.0f;
                 confused_duration = 1;
-                timer_confused_frequency.Start();
+                timer_confused_frequency.Restart(confused_frequency);
                 break;
             case "very easy":
                 Debug_Log("Difficulty: VERY EASY");
+                difficulty = Difficulty.VERY_EASY;
                 reaction_time = 2;
                 confused_frequency = 0.5f;
                 confused_duration = 5.0f;
-                timer_confused_frequency.Start();
+                timer_confused_frequency.Restart(confused_frequency);
                 break;
 
         }
@@ -317,8 +322,7 @@ public class PlayerCharacter_AI : PlayerCharacter
         if (h_dist <= attack_h_diff && v_dist < attack_v_diff && CanJump()) 
         {
             bool jump = true;
-            // This uses the difficulty field, which stays NORMAL because the constructor sets only
-            // reaction_time.
+            // Easy and very easy AIs hold back their attack jumps.
             if((int)difficulty <= (int)Difficulty.EASY)
             {
                 jump = false;
@@ -555,6 +559,8 @@ public class PlayerCharacter_AI : PlayerCharacter
                 {
                     // Stops horizontal movement so the platform jump goes straight up.
                     h_dir = 0;
+                    player_controller.SetPressed(PlayerController.Button.RIGHT, false);
+                    player_controller.SetPressed(PlayerController.Button.LEFT, false);
                 }
 
                 //Jump off ledges

@@ -32,6 +32,10 @@ public class Playlist
     public void RemoveItem(string item)
     {
         list.Remove(item);
+        if(list_pos >= list.Count)
+        {
+            list_pos = 0;
+        }
     }
 
     /// <summary>

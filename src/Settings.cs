@@ -13,7 +13,7 @@ public class Settings
 {
 
 	private string filename;
-	private string path;
+	private string path = "";
 
 	string[] all_lines;
 
@@ -26,7 +26,7 @@ public class Settings
 	private bool save;
 
 	private bool delayed_save = false;
-	private Timer save_delay;
+	private Timer save_delay = new Timer();
 
 	public bool loaded = false;
 
@@ -234,7 +234,7 @@ public class Settings
 	private float convert_float(string value, float default_value = 0)
 	{
 		float float_value = 0;
-		if (!float.TryParse(value, out float_value))
+		if (!float.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out float_value))
 		{
 			float_value = default_value;
 		}
@@ -378,7 +378,8 @@ public class Settings
 			}
 		}
 
-		data_to_save = data_to_save.Remove(data_to_save.Length - 1); //Remove the extra newline we added
+		if (data_to_save.Length > 0)
+			data_to_save = data_to_save.Remove(data_to_save.Length - 1); //Remove the extra newline we added
 
 		File.WriteAllText(path, data_to_save);
 	}

@@ -62,7 +62,7 @@ public class SettingsDatabase
 			latest_data += line + Environment.NewLine;
 		}
 
-		if (latest_data != null)
+		if (latest_data != "")
 		{
 			items.Add(latest_header, new Settings(latest_data, latest_header));
 		}

@@ -60,6 +60,7 @@ public class Text : IManagable
 
         mesh = new Mesh();
         this.x = x; this.y = y;
+        UpdateMatrix();
         colour = new Color(1.0f, 1.0f, 1.0f, 1.0f);
         bounding_box = new CollisionRect();
 
@@ -138,7 +139,7 @@ public class Text : IManagable
         switch (background_type)
         {
             case BackgroundType.ROUNDED:
-                background_rounded.SetPosSize(bounding_box.left_edge - bg_margin, bounding_box.top_edge - bg_margin, width + bg_margin * 2, height + bg_margin * 2);
+                background_rounded.SetPosSize(bounding_box.left_edge - bg_margin, bounding_box.top_edge - bg_margin, GetWidth() + bg_margin * 2, GetHeight() + bg_margin * 2);
                 break;
 
             case BackgroundType.PLAIN:
@@ -422,7 +423,9 @@ public class Text : IManagable
                     
                     start = i;
                     last_space = i;
-                    row_width = 0;
+                    // The increment below steps past the new row's first glyph, so its width is
+                    // counted here.
+                    row_width = i < text.Length ? font.GetGlyph(text[i]).px_width + font.spacing : 0;
                 }
 
                 i++;
@@ -598,8 +601,8 @@ public class Text : IManagable
     }
     public void SetColour(int r, int g, int b, bool temporary = false)
     {
-        // Divides by 256, so an input of 255 maps to about 0.996, not 1.0.
-        SetColour(new Color((r/256f), (g/256f), (b/256f), this.colour.a), temporary);
+        // Divides by 255, so an input of 255 maps to 1.0.
+        SetColour(new Color((r/255f), (g/255f), (b/255f), this.colour.a), temporary);
     }
     public void SetColour(Color col, bool temporary = false)
     {

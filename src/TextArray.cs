@@ -51,7 +51,7 @@ public class TextArray
 
 	private bool LineSkippable(string line)
 	{
-		if(line == "")
+		if(line.Trim() == "")
 			return true;
 		
 		if(line[0] == '#')
@@ -62,7 +62,7 @@ public class TextArray
 
 	public int Get(int x, int y)
 	{
-		if(x >= x_size || y >= y_size)
+		if(y >= y_size || x >= array[y].Length)
 			return 0;
 
 		return array[y][x];
@@ -79,7 +79,7 @@ public class TextArray
 			{
 				// Row-major: width 4, x 1, y 2 gives index 9.
 				linear_index = (y*x_size) + x;
-				linear[linear_index] = array[y][x];
+				linear[linear_index] = Get(x, y);
 			}
 		}
 		return linear;

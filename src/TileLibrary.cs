@@ -13,15 +13,15 @@ public class TileLibrary
         this.tile_size = tile_size;
 
         // Integer division. Any partial tiles at the right or bottom edge are not counted in the
-        // array size.
+        // array size, and the loops below skip them.
         tileset_size_x = width / this.tile_size;
         tileset_size_y = height / this.tile_size;
         tileset_tiles = new TileUVs[tileset_size_x * tileset_size_y];
 
         int i = 0;
-        for(int y_pos=0; y_pos<height; y_pos+=tile_size)
+        for(int y_pos=0; y_pos+tile_size<=height; y_pos+=tile_size)
         {
-            for(int x_pos=0; x_pos<width; x_pos+=tile_size)
+            for(int x_pos=0; x_pos+tile_size<=width; x_pos+=tile_size)
             {
                 // index based on position
                 

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -76,6 +78,28 @@ public class GameplayTests
 			// The joined player lands on the level and is listed for the score screen.
 			Assert.Equal(PlayerCharacter.Movement.GROUND, P(0).GetMoveMode());
 			Assert.Contains("Player 1", Main.score_board.ToString());
+		}
+
+		// Meadow saved with Windows line endings, a blank and a spaces-only line between rows and a
+		// short row, over a tileset cut off mid-tile, played where a comma is the decimal point.
+		string folder = GameRun.NewFolder("gameplay test = Meadow\n");
+		string[] rows = File.ReadAllLines(Path.Combine(folder, "Assets/levels/Meadow/level.txt"));
+		rows[1] = "0,0,0";
+		File.WriteAllText(Path.Combine(folder, "Assets/levels/Meadow/level.txt"), string.Join("\r\n", rows.Take(5).Concat(new[] { "", "   " }).Concat(rows.Skip(5))));
+		File.Copy(Path.Combine(folder, "Assets/animal_bunny.png"), Path.Combine(folder, "Assets/themes/forest/tileset.png"), true);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			string odd = GameRun.Play(folder, "frames 120", "press DownArrow", "frames 120");
+			Assert.Contains("Looking for springs, width 30, height 17", odd);
+			Assert.Equal(PlayerCharacter.Movement.GROUND, P(0).GetMoveMode());
+			GameLevel level = GameRun.Field<GameLevel>(GameRun.Field<State>(Main.state_manager, "state"), "game_level");
+			Assert.Equal(new Vector2(0.5f, 0f), GameRun.Field<Vector2[]>(GameRun.Field<ParallaxBitmap>(level, "parallax_bitmap"), "movement")[0]);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 

@@ -116,6 +116,9 @@ public class PadTests
 		// Joined again: the east button jumps the one player instead of walking the right-hand one.
 		Assert.Equal(right_x, PlayerOf("Xbox Controller (Right)").GetX());
 		Assert.True(PlayerOf("Xbox Controller (Primary)").GetY() < 180);
+		// Joined while the right-hand player walks: that player lets go.
+		Play(folder, script, "pad down G1 buttonEast", "frames 10", Tap("pad G1", "select"), "frames 10");
+		Assert.False(PlayerOf("Xbox Controller (Right)").GetController().Get(PlayerController.Button.RIGHT));
 	}
 
 	[Fact]
@@ -153,6 +156,9 @@ public class PadTests
 	{
 		string folder = GameRun.NewFolder();
 		string[] to_remap = Script(STICK, GameRun.TO_MENU, Tap("pad J1", "button2"), OpenMapping("pad J1", "button10", "hat/down", "button2"), "press R", "frames 3");
+		// Escape leaves a remap for the menu.
+		Play(GameRun.NewFolder(), to_remap, "press Escape", "frames 3");
+		Assert.Equal(ControlPadMapper.Mode.IDLE, Main.controlpad_mapper.GetMode());
 		// Held for a quarter second the bar is half full and nothing is mapped yet.
 		Play(folder, to_remap, "pad down J1 button11", "frames 15");
 		Assert.Equal(ControlPad.Control.FACE_NORTH, GameRun.Field<ControlPad.Control>(Main.controlpad_mapper, "remap_stage"));
@@ -161,9 +167,10 @@ public class PadTests
 		string[] holds = { "button4", "button11", "button3", "trigger", "button9", "button10", "button5", "button6", "button7", "button8",
 			"hat/left", "hat/right", "hat/up", "hat/down", "stick/left", "stick/right", "stick/up", "stick/down", "button2",
 			"z -1", "z 1", "rz -1", "rz 1", "button12" };
-		// A short press maps nothing, so the first control still takes button 4.
-		Play(folder, to_remap, Tap("pad J1", "button11", held: 10), holds.Select(h => Tap("pad J1", h, held: 32)).SelectMany(l => l));
-		Assert.Equal(ControlPad.Control.TOTAL, GameRun.Field<ControlPad.Control>(Main.controlpad_mapper, "remap_stage"));
+		// A short press maps nothing, so the first control still takes button 4. R then remaps
+		// again from the first control.
+		Play(folder, to_remap, Tap("pad J1", "button11", held: 10), holds.Select(h => Tap("pad J1", h, held: 32)).SelectMany(l => l), "press R", "frames 3");
+		Assert.Equal(ControlPad.Control.FACE_NORTH, GameRun.Field<ControlPad.Control>(Main.controlpad_mapper, "remap_stage"));
 		string file = File.ReadAllText(Path.Combine(folder, "GamepadLayouts/InputSystem/Thrustmaster - T.16000M.txt"));
 		Assert.Contains("upper face button = button 4\nlower face button = button 11\n", file);
 		Assert.Contains("right stick left = axis 4 -\nright stick right = axis 4 +\nright stick up = axis 3 -\nright stick down = axis 3 +\n", file);
