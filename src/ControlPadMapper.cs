@@ -54,8 +54,8 @@ public class ControlPadMapper
 	{
 		// Both arrays are indexed by ControlPad.Control and sized 25 to match it. Index 0 is NONE
 		// and is never remapped or drawn.
-		remapped_button_names = new string[25];
-		standard_control_names = new string[25];
+		remapped_button_names = new string[(int)ControlPad.Control.TOTAL];
+		standard_control_names = new string[(int)ControlPad.Control.TOTAL];
 		// These strings are the keys written to and read back from mapping files. Renaming one
 		// orphans any saved mappings that use it.
 		standard_control_names[0] = "none";
@@ -84,21 +84,21 @@ public class ControlPadMapper
 		standard_control_names[23] = "right stick down";
 		standard_control_names[24] = "right stick push button";
 		// This is the shared anchor for the diagram. The function labels sit 0.75 lower than it.
-		Vector2 vector = new Vector2(15f, -0.5f);
-		background = new Bitmap((Material)null, (Texture)null, true);
-		background.SetSize(480, 272);
+		Vector2 diagram_anchor = new Vector2(15f, -0.5f);
+		background = new Bitmap(null, null, true);
+		background.SetSize(Main.SCREEN_PX_WIDTH, Main.SCREEN_PX_HEIGHT);
 		background.SetColour(0f, 0f, 0f);
 		background.SetLayer(-5.9f);
 		diagram_bg = new Bitmap("GamepadLayouts/diagram_bg.png", true);
-		diagram_bg.SetPos(vector);
+		diagram_bg.SetPos(diagram_anchor);
 		diagram_bg.SetLayer(-6f);
 		diagram_bg.SetScale(2f);
 		diagram_functions = new Bitmap("GamepadLayouts/diagram_functions.png", true);
-		diagram_functions.SetPos(vector.x, vector.y - 0.75f);
+		diagram_functions.SetPos(diagram_anchor.x, diagram_anchor.y - 0.75f);
 		diagram_functions.SetLayer(-6.2f);
 		diagram_functions.SetScale(2f);
-		string filename_path = "GamepadLayouts/";
-		button_highlights = new Bitmap[25];
+		string filename_path = Main.GAMEPAD_LAYOUT_FOLDER;
+		button_highlights = new Bitmap[(int)ControlPad.Control.TOTAL];
 		// The x and y values are pixel positions on diagram_bg, converted through
 		// GetPixelPosAsVector2. They therefore follow that bitmap's position and scale.
 		AddButtonHighlight(ControlPad.Control.FACE_NORTH, filename_path + "diagram_btn_face.png", 40, 12);
@@ -233,7 +233,7 @@ public class ControlPadMapper
 	/// </summary>
 	private void InputTest()
 	{
-		for (int i = 1; i < 25; i++)
+		for (int i = 1; i < (int)ControlPad.Control.TOTAL; i++)
 		{
 			button_highlights[i].SetVisible(joystick.TestPressed((ControlPad.Control)i));
 		}
@@ -346,7 +346,7 @@ public class ControlPadMapper
 
 	private void SetDiagram(ControlPad.Control show_button)
 	{
-		for (int i = 1; i < 25; i++)
+		for (int i = 1; i < (int)ControlPad.Control.TOTAL; i++)
 		{
 			button_highlights[i].SetVisible(visible: false);
 		}
@@ -362,14 +362,14 @@ public class ControlPadMapper
 	/// </summary>
 	private void SaveMapping()
 	{
-		Settings settings = new Settings("GamepadLayouts/" + joystick.GetSubfolder() + joystick.GetMappingFilename());
-		for (int i = 1; i < 25; i++)
+		Settings settings = new Settings(Main.GAMEPAD_LAYOUT_FOLDER + joystick.GetSubfolder() + joystick.GetMappingFilename());
+		for (int i = 1; i < (int)ControlPad.Control.TOTAL; i++)
 		{
 			string key = standard_control_names[i];
-			string text = remapped_button_names[i];
-			if (text != "")
+			string original_control_name = remapped_button_names[i];
+			if (original_control_name != "")
 			{
-				settings.Set(key, text);
+				settings.Set(key, original_control_name);
 			}
 		}
 		settings.Save();
@@ -378,16 +378,16 @@ public class ControlPadMapper
 	public void LoadMapping(IMappableControlPad cpj)
 	{
 		string mappingFilename = cpj.GetMappingFilename();
-		string text = "GamepadLayouts/" + cpj.GetSubfolder();
+		string folder_path = Main.GAMEPAD_LAYOUT_FOLDER + cpj.GetSubfolder();
 		// If no per-device file exists, the default mapping is loaded and the pad is flagged as
 		// unrecognised.
-		bool flag = System.IO.File.Exists(text + mappingFilename);
-		if (!flag)
+		bool recognised = System.IO.File.Exists(folder_path + mappingFilename);
+		if (!recognised)
 		{
 			mappingFilename = "Default Mapping.txt";
 		}
-		cpj.Recognised(flag);
-		Settings settings = new Settings(text + mappingFilename);
+		cpj.Recognised(recognised);
+		Settings settings = new Settings(folder_path + mappingFilename);
 		string[] keys = settings.GetKeys();
 		for (int i = 0; i < keys.Length; i++)
 		{
@@ -406,7 +406,7 @@ public class ControlPadMapper
 			background.Render();
 			diagram_bg.Render();
 			diagram_functions.Render();
-			for (int i = 1; i < 25; i++)
+			for (int i = 1; i < (int)ControlPad.Control.TOTAL; i++)
 			{
 				button_highlights[i].Render();
 			}

@@ -19,7 +19,7 @@ public class ControlPad_Gamepad : ControlPad
 	{
 		gamepad_device = gamepad;
 		name = gamepad_device.displayName;
-		button_control = new ButtonControl[25];
+		button_control = new ButtonControl[(int)Control.TOTAL];
 		Add(Control.FACE_NORTH, "buttonNorth");
 		Add(Control.FACE_SOUTH, "buttonSouth");
 		Add(Control.FACE_EAST, "buttonEast");
@@ -60,7 +60,7 @@ public class ControlPad_Gamepad : ControlPad
 		}
 		if (button_control[(int)control_index] == null)
 		{
-			Debug.Log((object)("Couldn't find " + control_name));
+			Debug.Log("Couldn't find " + control_name);
 		}
 	}
 

@@ -35,18 +35,18 @@ public class ControlPad_Joystick : ControlPad, IMappableControlPad
 		InputDeviceDescription description = joystick_device.description;
 		manufacturer = description.manufacturer;
 		product = description.product;
-		string text = Main.SanitiseFilenameLoose(manufacturer);
-		string text2 = Main.SanitiseFilenameLoose(product);
+		string sanitised_manufacturer = Main.SanitiseFilenameLoose(manufacturer);
+		string sanitised_product = Main.SanitiseFilenameLoose(product);
 		// An empty sanitised name falls back to "Unknown", so the filename is never " - .txt".
-		if (text == "")
+		if (sanitised_manufacturer == "")
 		{
-			text = "Unknown";
+			sanitised_manufacturer = "Unknown";
 		}
-		if (text2 == "")
+		if (sanitised_product == "")
 		{
-			text2 = "Unknown";
+			sanitised_product = "Unknown";
 		}
-		mapping_filename = text + " - " + text2 + ".txt";
+		mapping_filename = sanitised_manufacturer + " - " + sanitised_product + ".txt";
 		subfolder = "InputSystem/";
 		name = product;
 		original_control_buttons = new List<InputSystemAxisButton>();
@@ -64,21 +64,21 @@ public class ControlPad_Joystick : ControlPad, IMappableControlPad
 		TryAddOriginalAxisControl("axis 4", "z");
 		// When a "trigger" control exists it takes the name "button 1", and numbering then
 		// continues from button2. Otherwise buttons start at button1.
-		int num = 1;
+		int first_button = 1;
 		if (TryAddOriginalButtonControl("button 1", "trigger"))
 		{
-			num = 2;
+			first_button = 2;
 		}
 		// Scanning stops at the first missing button index, so a gap hides every button after it.
-		for (int i = num; i < 100; i++)
+		for (int i = first_button; i < 100; i++)
 		{
 			if (!TryAddOriginalButtonControl("button " + i, "button" + i))
 			{
 				break;
 			}
 		}
-		live_buttons = new InputSystemAxisButton[25];
-		for (int j = 0; j < 25; j++)
+		live_buttons = new InputSystemAxisButton[(int)Control.TOTAL];
+		for (int j = 0; j < (int)Control.TOTAL; j++)
 		{
 			live_buttons[j] = null;
 		}
@@ -92,8 +92,7 @@ public class ControlPad_Joystick : ControlPad, IMappableControlPad
 		{
 			return false;
 		}
-		InputSystemAxisButton item = new InputSystemAxisButton((ButtonControl)inputControl);
-		original_control_buttons.Add(item);
+		original_control_buttons.Add(new InputSystemAxisButton((ButtonControl)inputControl));
 		original_control_names.Add(generic_name);
 		return true;
 	}
@@ -105,14 +104,10 @@ public class ControlPad_Joystick : ControlPad, IMappableControlPad
 		{
 			return false;
 		}
-		string item = generic_name + " +";
-		string item2 = generic_name + " -";
-		InputSystemAxisButton item3 = new InputSystemAxisButton((AxisControl)inputControl, axis_positive: true);
-		InputSystemAxisButton item4 = new InputSystemAxisButton((AxisControl)inputControl, axis_positive: false);
-		original_control_buttons.Add(item3);
-		original_control_buttons.Add(item4);
-		original_control_names.Add(item);
-		original_control_names.Add(item2);
+		original_control_buttons.Add(new InputSystemAxisButton((AxisControl)inputControl, axis_positive: true));
+		original_control_buttons.Add(new InputSystemAxisButton((AxisControl)inputControl, axis_positive: false));
+		original_control_names.Add(generic_name + " +");
+		original_control_names.Add(generic_name + " -");
 		return true;
 	}
 
@@ -140,7 +135,7 @@ public class ControlPad_Joystick : ControlPad, IMappableControlPad
 	{
 		for (int i = 0; i < original_control_buttons.Count; i++)
 		{
-			Debug.Log((object)("original control " + i + " (" + original_control_names[i] + ") is " + original_control_buttons[i]));
+			Debug.Log("original control " + i + " (" + original_control_names[i] + ") is " + original_control_buttons[i]);
 		}
 	}
 
@@ -183,14 +178,14 @@ public class ControlPad_Joystick : ControlPad, IMappableControlPad
 		return subfolder;
 	}
 
-	private InputSystemAxisButton ButtonFromName(string name)
+	private InputSystemAxisButton ButtonFromName(string original_control_name)
 	{
-		int num = original_control_names.IndexOf(name);
-		if (num == -1)
+		int list_index = original_control_names.IndexOf(original_control_name);
+		if (list_index == -1)
 		{
 			return null;
 		}
-		return original_control_buttons[num];
+		return original_control_buttons[list_index];
 	}
 
 	string IMappableControlPad.GetDisplayName()

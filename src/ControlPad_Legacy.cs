@@ -52,8 +52,8 @@ public class ControlPad_Legacy : ControlPad, IMappableControlPad
 		{
 			AddOriginalButtonControl("B" + j);
 		}
-		live_buttons = new LegacyInputAxisButton[25];
-		for (int k = 0; k < 25; k++)
+		live_buttons = new LegacyInputAxisButton[(int)Control.TOTAL];
+		for (int k = 0; k < (int)Control.TOTAL; k++)
 		{
 			live_buttons[k] = null;
 		}
@@ -65,21 +65,16 @@ public class ControlPad_Legacy : ControlPad, IMappableControlPad
 	private void AddOriginalButtonControl(string generic_name)
 	{
 		// The index is zero-based, but the axis names are one-based, so index 0 reads "Joy1B0".
-		LegacyInputAxisButton item = new LegacyInputAxisButton("Joy" + (index + 1) + generic_name);
-		original_control_buttons.Add(item);
+		original_control_buttons.Add(new LegacyInputAxisButton("Joy" + (index + 1) + generic_name));
 		original_control_names.Add(generic_name);
 	}
 
 	private void AddOriginalAxisControl(string generic_name)
 	{
-		string item = generic_name + "+";
-		string item2 = generic_name + "-";
-		LegacyInputAxisButton item3 = new LegacyInputAxisButton("Joy" + (index + 1) + generic_name);
-		LegacyInputAxisButton item4 = new LegacyInputAxisButton("Joy" + (index + 1) + generic_name, axis_positive: false);
-		original_control_buttons.Add(item3);
-		original_control_buttons.Add(item4);
-		original_control_names.Add(item);
-		original_control_names.Add(item2);
+		original_control_buttons.Add(new LegacyInputAxisButton("Joy" + (index + 1) + generic_name));
+		original_control_buttons.Add(new LegacyInputAxisButton("Joy" + (index + 1) + generic_name, axis_positive: false));
+		original_control_names.Add(generic_name + "+");
+		original_control_names.Add(generic_name + "-");
 	}
 
 	protected override void UpdateButtons()
@@ -157,22 +152,22 @@ public class ControlPad_Legacy : ControlPad, IMappableControlPad
 
 	private string NameFromButton(LegacyInputAxisButton btn)
 	{
-		int num = original_control_buttons.IndexOf(btn);
-		if (num == -1)
+		int list_index = original_control_buttons.IndexOf(btn);
+		if (list_index == -1)
 		{
 			return "";
 		}
-		return original_control_names[num];
+		return original_control_names[list_index];
 	}
 
-	private LegacyInputAxisButton ButtonFromName(string name)
+	private LegacyInputAxisButton ButtonFromName(string original_control_name)
 	{
-		int num = original_control_names.IndexOf(name);
-		if (num == -1)
+		int list_index = original_control_names.IndexOf(original_control_name);
+		if (list_index == -1)
 		{
 			return null;
 		}
-		return original_control_buttons[num];
+		return original_control_buttons[list_index];
 	}
 
 	/// <summary>
@@ -205,15 +200,15 @@ public class ControlPad_Legacy : ControlPad, IMappableControlPad
 		{
 			product = joystickNames[index];
 		}
-		string text = Main.SanitiseFilenameLoose(product);
-		if (text != "")
+		string sanitised_product = Main.SanitiseFilenameLoose(product);
+		if (sanitised_product != "")
 		{
-			product = text;
+			product = sanitised_product;
 		}
 		mapping_filename = product + ".txt";
 		subfolder = "LegacyInput/";
 		name = product;
-		Debug.Log((object)("Adding Legacy gamepad " + name + ", index: " + index));
+		Debug.Log("Adding Legacy gamepad " + name + ", index: " + index);
 		// The mapping is loaded before active is set and Initialise runs.
 		cpm.LoadMapping(this);
 		active = true;
