@@ -176,7 +176,7 @@ public class PlayerCharacter {
 
         pos = new Vector2(240.0f,136.0f);
 
-		sprite.SetLayer(-1.0f);
+		sprite.SetLayer(Main.SPRITES_LAYER);
 
 		sprite.Offset(-offset_x, -offset_y);
 
@@ -216,7 +216,7 @@ public class PlayerCharacter {
 		stack_stomp_mat.SetTexture("_MainTex", stack_stomp_tex);
 
 		stack_stomp_text = new Text(Main.fonts["large outline"],0,0);
-		stack_stomp_text.SetLayer(-4.0f);
+		stack_stomp_text.SetLayer(Main.GAME_GUI);
 		stack_stomp_text.SetAlign(Text.Align.CENTER, Text.VAlign.BOTTOM);
         stack_stomp_text.WithinScreen(true);
 		stack_stomp_text.visible = false;
@@ -231,7 +231,7 @@ public class PlayerCharacter {
 		combo_mat.SetTexture("_MainTex", combo_tex);
 
 		combo_text = new Text(Main.fonts["large outline"],0,0);
-		combo_text.SetLayer(-4.0f);
+		combo_text.SetLayer(Main.GAME_GUI);
 		combo_text.SetAlign(Text.Align.CENTER, Text.VAlign.BOTTOM);
         combo_text.WithinScreen(true);
 		combo_text.visible = false;
@@ -243,14 +243,14 @@ public class PlayerCharacter {
 		spawn_mat = new Material(mat);
 		spawn_mat.SetTexture("_MainTex", spawn_puff_assets.tex);
 		spawn_puff = new ParticleOneShot(spawn_mat,spawn_puff_assets.size.x,spawn_puff_assets.size.y, spawn_puff_assets.anims.GetAnim("spawn_puff"), 0.1f);
-		spawn_puff.SetLayer(-3.0f);
+		spawn_puff.SetLayer(Main.FG_EFFECTS_LAYER);
 		spawn_puff.active = false;
 
 		caret_mat = new Material(mat);
 		caret_mat.SetTexture("_MainTex", offscreen_caret);
         caret = new Sprite(caret_mat,offscreen_caret.width,offscreen_caret.height);
 		caret.Offset(-8,0);
-		caret.SetLayer(-3.0f);
+		caret.SetLayer(Main.FG_EFFECTS_LAYER);
 
 		// Gib setup
 		gib_mat =new Material(mat);
@@ -260,7 +260,7 @@ public class PlayerCharacter {
 
 		for (int i = 0; i < gibs.Length; i ++) {
 			gibs[i] = new ParticlePhysics(gib_mat, gib_assets.size.x, gib_assets.size.y, gib_assets.anims.GetAnim("gib"),false,true);
-			gibs[i].SetLayer(-3.0f);
+			gibs[i].SetLayer(Main.FG_EFFECTS_LAYER);
 			gibs[i].active = false;
 		}
 
@@ -269,7 +269,7 @@ public class PlayerCharacter {
 		confetti_mat.SetTexture("_BaseMap", confetti_assets.tex);
 
 		confetti = new ParticleOneShot(confetti_mat,confetti_assets.size.x,confetti_assets.size.y, confetti_assets.anims.GetAnim("confetti"), 0.05f);
-		confetti.SetLayer(-3.0f);
+		confetti.SetLayer(Main.FG_EFFECTS_LAYER);
 		confetti.active = false;
 
 		SetAnimal(animal_type);
@@ -427,7 +427,7 @@ public class PlayerCharacter {
 			splash.sprite.Offset(0, -assets.size.y/2+2);
 		}
 		splash_mat.SetTexture("_BaseMap", assets.tex);
-		splash.SetLayer(-3.0f);
+		splash.SetLayer(Main.FG_EFFECTS_LAYER);
 		splash.active = false;
 	}
 
@@ -674,7 +674,7 @@ public class PlayerCharacter {
 				}
 				// Drop-through ends once the sprite reaches a lower tile row than on the previous
 				// frame, so the same platform cannot catch the player again.
-				if (drop_through_platform && ((sprite.y>>4) > previous_tile_height)) {
+				if (drop_through_platform && ((sprite.y>>Main.TILE_SHIFT) > previous_tile_height)) {
 					drop_through_platform = false;
 				}
 				break;
@@ -693,7 +693,7 @@ public class PlayerCharacter {
 		}
 		// This must stay last. TileCollide and the drop-through check compare against the row from
 		// the previous frame.
-		previous_tile_height = sprite.y >> 4;
+		previous_tile_height = sprite.y >> Main.TILE_SHIFT;
 	}
 
 	private void UpdateGroundFlags() {
@@ -726,16 +726,16 @@ public class PlayerCharacter {
 		}
 
 		// Friction
-		float paintball = ground_friction*deltaTime;
-		if (Mathf.Abs(paintball) > Mathf.Abs(vel.x)) {
+		float friction = ground_friction*deltaTime;
+		if (Mathf.Abs(friction) > Mathf.Abs(vel.x)) {
 			vel.x = 0.0f;
 		} else {
-			vel.x -= vel.x > 0.0f ? paintball : -paintball;
+			vel.x -= vel.x > 0.0f ? friction : -friction;
 		}
-		if (Mathf.Abs(paintball) > Mathf.Abs(vel.y)) {
+		if (Mathf.Abs(friction) > Mathf.Abs(vel.y)) {
 			vel.y = 0.0f;
 		} else {
-			vel.y -= vel.y > 0.0f ? paintball : -paintball;
+			vel.y -= vel.y > 0.0f ? friction : -friction;
 		}
 
 		if (Input.GetKeyDown(KeyCode.LeftBracket)) {
@@ -760,8 +760,8 @@ public class PlayerCharacter {
 			pos.y = 0.0f;
 			vel.y = 0.0f;
 		}
-		if (pos.y > 272.0f) {
-			pos.y = 272.0f;
+		if (pos.y > Main.SCREEN_PX_HEIGHT) {
+			pos.y = Main.SCREEN_PX_HEIGHT;
 			vel.y = 0.0f;
 			SetMoveMode(Movement.GROUND);
 		}
@@ -769,8 +769,8 @@ public class PlayerCharacter {
 			pos.x = 0.0f;
 			vel.x = 0.0f;
 		}
-		if (pos.x > 480.0f) {
-			pos.x = 480.0f;
+		if (pos.x > Main.SCREEN_PX_WIDTH) {
+			pos.x = Main.SCREEN_PX_WIDTH;
 			vel.x = 0.0f;
 		}
 	}
@@ -822,7 +822,7 @@ public class PlayerCharacter {
             if (y_collide) {
                 // Snap the sprite down to the top of its 16-pixel tile row, then back off by the
                 // rect's extent. Example: sprite.y 165 becomes 160.
-                sprite.y = (sprite.y >> 4) << 4;
+                sprite.y = (sprite.y >> Main.TILE_SHIFT) << Main.TILE_SHIFT;
                 if (vel.y > 0.0f) {
                     // Landing moves the bottom edge one pixel above the tile boundary so the next
                     // frame's bottom probe does not start inside the floor.
@@ -838,9 +838,9 @@ public class PlayerCharacter {
             if (x_collide) {
                 // Same snap on x. The right-side case subtracts right_size minus 16 so the right
                 // edge ends one pixel left of the next tile column.
-                sprite.x = (sprite.x >> 4) << 4;
+                sprite.x = (sprite.x >> Main.TILE_SHIFT) << Main.TILE_SHIFT;
                 if (vel.x > 0.0f) {
-                    sprite.x -= (collision_rect.right_size - 16) + 1;
+                    sprite.x -= (collision_rect.right_size - Main.TILE_SIZE_PX) + 1;
                 } else {
                     sprite.x -= collision_rect.left_size;
                 }
@@ -864,7 +864,7 @@ public class PlayerCharacter {
 			// A platform only catches the player on the frame their tile row increases, which
 			// means crossing into a new row while falling. After that, standing inside a platform
 			// tile is not treated as a collision.
-			if ((bottom_flags & BlockProperties.Property.PLATFORM) != 0 && ((sprite.y>>4) > previous_tile_height)) {
+			if ((bottom_flags & BlockProperties.Property.PLATFORM) != 0 && ((sprite.y>>Main.TILE_SHIFT) > previous_tile_height)) {
 				return true;
 			}
 			return Main.level_data.IsSolidPixel(x_axis.left_edge , y_axis.top_edge) ||
@@ -977,7 +977,7 @@ public class PlayerCharacter {
 		if (new_mode == Movement.WATER  && move_mode != Movement.WATER) {
 			Sound("splash");
 			splash.active = true;
-			splash.SetPos(center_check_point.x, (center_check_point.y/16)*16);
+			splash.SetPos(center_check_point.x, (center_check_point.y/Main.TILE_SIZE_PX)*Main.TILE_SIZE_PX);
 			vel.y = plunge_force;
 		}
 		// Leaving water upward does not switch straight to AIR. The player floats with the feet at
@@ -986,7 +986,7 @@ public class PlayerCharacter {
 		if (new_mode == Movement.AIR && move_mode == Movement.WATER) {
 			move_mode = Movement.FLOATING;
 			vel.y = 0.0f;
-			sprite.y = ((sprite.y>>4) << 4) - 1;
+			sprite.y = ((sprite.y>>Main.TILE_SHIFT) << Main.TILE_SHIFT) - 1;
 			sprite.y += 8;
 			pos.y = sprite.y;
 			combo_counter = 0;
@@ -1107,7 +1107,7 @@ public class PlayerCharacter {
 	public void Spawn(Vector2 new_pos) {
 		// Offsets the spawn point by 8 and 15 pixels so the bottom-centre origin sits inside the
 		// given tile.
-		pos.x = new_pos.x + 8;
+		pos.x = new_pos.x + Main.TILE_SIZE_PX_HALF;
 		pos.y = new_pos.y + 15;
 		sprite.x = (int) pos.x;
 		sprite.y = (int) pos.y;

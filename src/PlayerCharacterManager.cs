@@ -153,7 +153,7 @@ public class PlayerCharacterManager
     /// </summary>
     public PlayerCharacter_AI AddAi()
     {
-        if(player_characters.Count >= 8)
+        if(player_characters.Count >= Main.TOTAL_PLAYERS)
         {
             return null;
         }

@@ -61,8 +61,8 @@ public class Spring_Bounce : Spring {
       sprite.Offset(-8, -17);
       // Shifts by half a tile and one tile to offset the -8, -17 sprite offset, so scaling pivots
       // about the spring's base centre.
-      sprite.x += 8;
-      sprite.y += 16;
+      sprite.x += Main.TILE_SIZE_PX_HALF;
+      sprite.y += Main.TILE_SIZE_PX;
       sprite.SetScale(1, 1);
       timer = new Timer(1.0f);
       timer.Stop();
