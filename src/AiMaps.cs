@@ -17,7 +17,7 @@ public class AiMaps {
     public LevelData_Ai AI_wall_jump_right_zones;
 
     private BlockProperties.Type temp_block;
-    private BlockProperties.Type temp_block2;
+    private BlockProperties.Type neighbour_block;
     
     BlockProperties bp;
 
@@ -61,23 +61,23 @@ public class AiMaps {
                 }
                 
                 // Ledge jumps. block is standable and the space above it is not solid
-                temp_block2 = level_data.GetBlock(x, y - 1);
-                if (!bp.GetProperty(temp_block, BlockProperties.Property.STANDABLE) || bp.GetProperty(temp_block2, BlockProperties.Property.SOLID)) {
+                neighbour_block = level_data.GetBlock(x, y - 1);
+                if (!bp.GetProperty(temp_block, BlockProperties.Property.STANDABLE) || bp.GetProperty(neighbour_block, BlockProperties.Property.SOLID)) {
                     continue;
                 }
                 
                 // side left solid. Entity jumps from other side to reach this block
-                temp_block2 = level_data.GetBlock(x - 1, y);
+                neighbour_block = level_data.GetBlock(x - 1, y);
                 // Wedges go on the neighbour cell; the wall variant adds them only beside solid
                 // tiles.
-                if (!bp.GetProperty(temp_block2, BlockProperties.Property.STANDABLE)) {
+                if (!bp.GetProperty(neighbour_block, BlockProperties.Property.STANDABLE)) {
                     AddAiJumpWedge(x - 1, y,AI_ledge_jump_right_zones, -1);
                     AddAiJumpWedge(x - 1, y,AI_wall_jump_right_zones, -1, true);
                 }
                 
                 // side right solid. Entity jumps from other side to reach this block
-                temp_block2 = level_data.GetBlock(x + 1, y);
-                if (!bp.GetProperty(temp_block2, BlockProperties.Property.STANDABLE)) {
+                neighbour_block = level_data.GetBlock(x + 1, y);
+                if (!bp.GetProperty(neighbour_block, BlockProperties.Property.STANDABLE)) {
                     AddAiJumpWedge(x + 1, y,AI_ledge_jump_left_zones, 1);
                     AddAiJumpWedge(x + 1, y,AI_wall_jump_left_zones,1, true);
                 }
@@ -112,12 +112,12 @@ public class AiMaps {
    /// </summary>
    private void AddAiMapColumnDown(int x, int y, LevelData_Ai ai_map, int value = 1, int cap = 3)
    {
-       for (int yy = y + cap, yyy = y; yyy < yy; yyy++) {
-           temp_block = level_data.GetBlock(x, yyy);
-           if (yyy != y && (bp.GetProperty(temp_block, BlockProperties.Property.SOLID) || bp.GetProperty(temp_block, BlockProperties.Property.PLATFORM))) {
+       for (int end_y = y + cap, yy = y; yy < end_y; yy++) {
+           temp_block = level_data.GetBlock(x, yy);
+           if (yy != y && (bp.GetProperty(temp_block, BlockProperties.Property.SOLID) || bp.GetProperty(temp_block, BlockProperties.Property.PLATFORM))) {
                break;
            }
-           ai_map.SetBlock(x, yyy, value);
+           ai_map.SetBlock(x, yy, value);
        }
    }
    
@@ -161,10 +161,10 @@ public class AiMaps {
             if (i != 0 && ((bp.GetProperty(temp_block, BlockProperties.Property.SOLID)) || bp.GetProperty(temp_block, BlockProperties.Property.PLATFORM))) {
                 break;
             }
-            temp_block2 = level_data.GetBlock(x + side * -1, y + i);
+            neighbour_block = level_data.GetBlock(x + side * -1, y + i);
             // Wall wedges need a solid tile on the opposite side at every row, else the wedge
             // stops.
-            if (wall && !bp.GetProperty(temp_block2, BlockProperties.Property.SOLID)) {
+            if (wall && !bp.GetProperty(neighbour_block, BlockProperties.Property.SOLID)) {
                 break;
             }
             ai_map.SetBlock(x, y + i, i+1);
@@ -225,7 +225,7 @@ public class LevelData_Ai {
     /// </summary>
     public int GetBlockAtPixel(int x, int y)
     {
-        return GetBlock(x >> 4, y >> 4);
+        return GetBlock(x >> Main.TILE_SHIFT, y >> Main.TILE_SHIFT);
     }
     
     public int GetBlock(int x, int y)

@@ -24,10 +24,10 @@ public class BitmapLevel {
 
         bitmap_bg = new Bitmap(Main.pixel_material, null, false);
         // z 3 puts the background behind and z -2 the foreground in front.
-        bitmap_bg.mesh_pos.z = 3;
+        bitmap_bg.mesh_pos.z = Main.BACKGROUND_LAYER;
         
         bitmap_fg = new Bitmap(Main.pixel_material, null, false);
-        bitmap_fg.mesh_pos.z = -2;
+        bitmap_fg.mesh_pos.z = Main.FOREGROUND_LAYER;
     }
 
     public void Destroy()
@@ -50,14 +50,14 @@ public class BitmapLevel {
         bitmap_bg.SetPos(0, 0);
 
         // Images shorter than 272 pixels shift up by half a unit.
-        if (bitmap_bg.GetHeight() < 272) {
+        if (bitmap_bg.GetHeight() < Main.SCREEN_PX_HEIGHT) {
             bitmap_bg.SetPos(0, -0.5f);
         }
         
         bitmap_fg.Set(foreground);
         bitmap_fg.SetPos(0, 0);
         
-        if (bitmap_fg.GetHeight() < 272) {
+        if (bitmap_fg.GetHeight() < Main.SCREEN_PX_HEIGHT) {
             bitmap_fg.SetPos(0, -0.5f);
         }
 

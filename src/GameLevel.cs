@@ -189,7 +189,7 @@ public class GameLevel {
                case BlockProperties.Type.SPRING_SOLID: 
                   // A shift by 4 converts tile coordinates to pixels at 16 pixels per tile, so
                   // tile 3 starts at pixel 48.
-                  springs.Add(new Spring_Animate(spring_tex, spring_ani, x << 4, y << 4));
+                  springs.Add(new Spring_Animate(spring_tex, spring_ani, x << Main.TILE_SHIFT, y << Main.TILE_SHIFT));
                   break;
                case BlockProperties.Type.SPRING_BOUNCE: 
                case BlockProperties.Type.SPRING_BOUNCE_SOLID: 
@@ -198,11 +198,11 @@ public class GameLevel {
                   TileUVs uvs = tile_level.GetTileUVs(x, y);
                   // Bounce springs reuse the tileset tile at their own cell, which is only loaded
                   // for tile levels.
-                  springs.Add(new Spring_Bounce(asset_loader.Get<Texture>("tileset"), uvs, x << 4, y << 4));
+                  springs.Add(new Spring_Bounce(asset_loader.Get<Texture>("tileset"), uvs, x << Main.TILE_SHIFT, y << Main.TILE_SHIFT));
                   break;
                case BlockProperties.Type.BAT:
                   // Bats are placed at the tile centre, so tile (2,1) gives (40,24).
-                  Main.particle_manager.CreateBat((x * 16) + 8, (y * 16) + 8);
+                  Main.particle_manager.CreateBat((x * Main.TILE_SIZE_PX) + Main.TILE_SIZE_PX_HALF, (y * Main.TILE_SIZE_PX) + Main.TILE_SIZE_PX_HALF);
                   break;
             }
          }
@@ -262,7 +262,7 @@ public class GameLevel {
                 accessible[y][x] == 1) {
                // Spawn points are stored in pixels, while crate spawn points stay in tile units.
                accessible[y][x] = 3; // Mark this position for spawning
-               spawn_points.Add(new Vector2(x, y) * 16);
+               spawn_points.Add(new Vector2(x, y) * Main.TILE_SIZE_PX);
                if (properties.GetProperty(here, BlockProperties.Property.SAFE)) {
                   crate_spawn_points.Add(new Vector2(x, y));
                }
@@ -312,8 +312,8 @@ public class GameLevel {
       if (array[y][x] != 0)
          return;
       recursive_check += 1;
-      BlockProperties.Type b = level_data.GetBlock(x, y);
-      if (!Main.block_properties.GetProperty(b, BlockProperties.Property.SAFE)) {
+      BlockProperties.Type block = level_data.GetBlock(x, y);
+      if (!Main.block_properties.GetProperty(block, BlockProperties.Property.SAFE)) {
          array[y][x] = 2; // Unsafe block
          return;
       }

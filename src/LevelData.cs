@@ -68,7 +68,7 @@ public class LevelData {
    }
    
    public BlockType GetBlockAtPixel(int x, int y) {
-      return GetBlock(x >> 4, y >> 4);
+      return GetBlock(x >> Main.TILE_SHIFT, y >> Main.TILE_SHIFT);
    }
 
    public BlockType GetBlock(int x, int y) {

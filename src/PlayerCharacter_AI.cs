@@ -137,8 +137,7 @@ public class PlayerCharacter_AI : PlayerCharacter
 
         // Any unrecognised value keeps the defaults: reaction 0.25s and no confusion. Lower levels
         // react more slowly and periodically go confused.
-        string s = Main.settings.Get("ai level").ToLower();
-        switch (s)
+        switch (Main.settings.Get("ai level").ToLower())
         {
             default:
                 break;
@@ -575,7 +574,7 @@ public class PlayerCharacter_AI : PlayerCharacter
 
                 //Check for no ground, i.e. about to fall down
                 if (!Main.block_properties.GetProperty(Main.level_data.GetBlockAtPixel((int)check_pos.x,
-                    (int)check_pos.y + 16), BlockProperties.Property.STANDABLE))
+                    (int)check_pos.y + Main.TILE_SIZE_PX), BlockProperties.Property.STANDABLE))
                 {// If ground is not found below next step
                     timer_gap_jump.Restart(0); //Restart gap jump timer
                 }
@@ -636,7 +635,7 @@ public class PlayerCharacter_AI : PlayerCharacter
         {
             target_map = "platform";
         }
-        Debug_Log("Map jump: " + target_map + ", height: " + index + " x:" + x / 16 + " y:" + y / 16);
+        Debug_Log("Map jump: " + target_map + ", height: " + index + " x:" + x / Main.TILE_SIZE_PX + " y:" + y / Main.TILE_SIZE_PX);
     }
 
     PlayerCharacter GetClosest()
@@ -671,7 +670,7 @@ public class PlayerCharacter_AI : PlayerCharacter
     void Jump(JumpSize strength_index)
     {
         Debug_Log("Jumping for " + jump_strengths[(int)strength_index]);
-        timer_jump_hold.Restart((float)jump_strengths[(int)strength_index]);
+        timer_jump_hold.Restart(jump_strengths[(int)strength_index]);
         player_controller.SetPressed(PlayerController.Button.JUMP, true);
     }
 
@@ -746,9 +745,9 @@ public class PlayerCharacter_AI : PlayerCharacter
         }
     }
 
-    void Drop(bool b)
+    void Drop(bool press)
     {
-        if (b)
+        if (press)
         {
             player_controller.SetPressed(PlayerController.Button.DROP, true);
             timer_drop_release.Restart(0f);

@@ -64,20 +64,20 @@ public class TileBoard
                 tiles[j][i] = 0;
                 int v = (j*tiles_x + i) * 4;
                 // set quad verts and uvs
-                for (int j2 = 0; j2 < 4; j2++)
+                for (int corner = 0; corner < 4; corner++)
                 {
                     // Works out to -j. Rows are built downward from the board origin, so row 0
                     // runs from y = -1 to 0.
                     int flip_j = tiles_y - j;
                     flip_j -= tiles_y;
-                    verts[v + j2] = new Vector3(i, flip_j - 1, 0) + quad_verts[j2];
-                    uvs[v + j2] = quad_uvs[j2];
+                    verts[v + corner] = new Vector3(i, flip_j - 1, 0) + quad_verts[corner];
+                    uvs[v + corner] = quad_uvs[corner];
                 }
                 // set quad triangles
                 int n = (j * tiles_x + i) * 6;
-                for (int j2 = 0; j2 < 6; j2++)
+                for (int k = 0; k < 6; k++)
                 {
-                    polys[n + j2] = v + quad_polys[j2];
+                    polys[n + k] = v + quad_polys[k];
                 }
             }
         }
@@ -181,7 +181,7 @@ public class TileBoard
     {
         mesh_pos.x = x / 16.0f;
         // The board's top-left corner is at pixel (x, y) on the 272-pixel-tall screen.
-        mesh_pos.y = (272 - y) / 16.0f;
+        mesh_pos.y = (Main.SCREEN_PX_HEIGHT - y) / 16.0f;
     }
 
 }

@@ -20,11 +20,11 @@ public class TileLevel {
       mesh_pos = new Vector3(0.0f, 0.0f, 0.0f);
       // The backdrop sits at z 3, behind the tile layers.
       backdrop = new Bitmap(material, null, false);
-      backdrop.mesh_pos.z = 3;
+      backdrop.mesh_pos.z = Main.BACKGROUND_LAYER;
       tile_bg = new AnimatedTileBoard(Main.pixel_material, 30, 17);
-      tile_bg.SetLayer(0);
+      tile_bg.SetLayer(Main.BG_TILES_LAYER);
       tile_fg = new AnimatedTileBoard(Main.pixel_material, 30, 17);
-      tile_fg.SetLayer(-2);
+      tile_fg.SetLayer(Main.FOREGROUND_LAYER);
    }
 
    public void Destroy() {
@@ -44,7 +44,7 @@ public class TileLevel {
    /// </summary>
    public int[][] Set(Texture background, Texture tileset, TextAsset level_data_txt, TextAsset tileset_data) {
       backdrop.Set(background);
-      tile_library = new TileLibrary(tileset.width, tileset.height, 16);
+      tile_library = new TileLibrary(tileset.width, tileset.height, Main.TILE_SIZE_PX);
       tile_bg.SetTileset(tileset, tile_library);
       tile_fg.SetTileset(tileset, tile_library);
       TextArray level_data = new TextArray(level_data_txt);
@@ -70,19 +70,19 @@ public class TileLevel {
       for (int i = 0; i < properties.Length; i += 1) {
          // Animation marker values in the tileset data. Each marked tile plays with the following
          // tile, or the following two, as frames, so those ids must exist in the tileset.
-         if (properties[i] == 25) {
+         if (properties[i] == (int)BlockProperties.Type.ANIMATE_FG) {
             int[] frame_set = {i, i+1};
             tile_fg.AddFixedRate(frame_set, 0.5f);
          }
-         if (properties[i] == 22) {
+         if (properties[i] == (int)BlockProperties.Type.ANIMATE_ASYNC_FG) {
             int[] frame_set = {i, i+1};
             tile_fg.AddRandomRate(frame_set, 0.3f, 0.7f);
          }
-         if (properties[i] == 23 || properties[i] == 24) {
+         if (properties[i] == (int)BlockProperties.Type.ANIMATE_3X || properties[i] == (int)BlockProperties.Type.ANIMATE_3X_WATER) {
             int[] frame_set = {i, i+1, i+2};
             tile_bg.AddFixedRate(frame_set, 0.1f);
          }
-         if (properties[i] == 26) {
+         if (properties[i] == (int)BlockProperties.Type.TWITCH_DEATH) {
             int[] frame_set = {i, i+1};
             tile_bg.AddTwitch(frame_set, 0.1f, 1.0f);
          }
