@@ -235,7 +235,7 @@ public class BitmapPx : IManagable
         mesh_pos.x = x / 16f;
         // Screen y grows downward while world y grows up; 272 is the screen height, so y = 0 is
         // the top edge at 17 units.
-        mesh_pos.y = (272 - y) / 16f;
+        mesh_pos.y = (Main.SCREEN_PX_HEIGHT - y) / 16f;
     }
 
     public void SetLayer(float z)

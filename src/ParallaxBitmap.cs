@@ -25,13 +25,13 @@ public class ParallaxBitmap {
 	}
 	
 	public void Add( int index, Texture tex, Vector2 move ) {
-		Bitmap b1 = InitBitmap( tex, index );
-		Bitmap b2 = InitBitmap( tex, index );
+		Bitmap layer = InitBitmap( tex, index );
+		Bitmap layer2 = InitBitmap( tex, index );
 		// The second copy starts one tile width to the right of the first.
-		b2.mesh_pos.x += b2.tiles_x;
+		layer2.mesh_pos.x += layer2.tiles_x;
 		
-		layers[index] = b1;
-		layers2[index] = b2;
+		layers[index] = layer;
+		layers2[index] = layer2;
 		movement[index] = move;
 	}
 	
@@ -39,7 +39,7 @@ public class ParallaxBitmap {
 		Bitmap bmp = new Bitmap( material, tex );
 		bmp.mesh_pos = this.mesh_pos;
 		// Higher layer index gives a smaller layer value, e.g. index 0 is 2, index 5 is 1.5.
-		bmp.SetLayer( 2-(index/10f) );
+		bmp.SetLayer( Main.PARALLAX_LAYER-(index/10f) );
 
 		return bmp;
 	}

@@ -34,12 +34,12 @@ public class ParticleManager {
 		material = new Material( Main.sprite_material );
 		material.SetTexture( "_BaseMap", tex );
 
-		SettingsDatabase soss = new SettingsDatabase( data );
+		SettingsDatabase db = new SettingsDatabase( data );
 
-		anims = new Anims( tex.width, tex.height, soss );
+		anims = new Anims( tex.width, tex.height, db );
 
 		//Leaves !
-		Vector2Int leaf_size = soss.GetVector2Int( "leaf", "size" );
+		Vector2Int leaf_size = db.GetVector2Int( "leaf", "size" );
 		TileUVs[] leaf_uvs = anims.GetAnim( "leaf" );
 		animated_pool = GetPool<ParticleAnimated>();
 		for (int i=0; i<100; i++) {
@@ -49,24 +49,24 @@ public class ParticleManager {
 
 		//Footstep dust !
 		TileUVs[] dust_uvs = anims.GetAnim( "dust" );
-		Vector2Int dust_size = soss.GetVector2Int( "dust", "size" );
+		Vector2Int dust_size = db.GetVector2Int( "dust", "size" );
 		dust_pool = GetPool<ParticleOneShot>();
 		for (int i=0; i<50; i++) {
 			ParticleOneShot dust = new ParticleOneShot( material, dust_size.x, dust_size.y, dust_uvs, 0.15f );
-			dust.SetLayer( -3 );
+			dust.SetLayer( Main.FG_EFFECTS_LAYER );
 			dust_pool.Add( dust );
 		}
 		dust_pool.FinishAdd();
 
 		//Blood Trails
 		TileUVs[] blood_uvs = anims.GetAnim( "blood" );
-		Vector2Int blood_size = soss.GetVector2Int( "blood", "size" );
+		Vector2Int blood_size = db.GetVector2Int( "blood", "size" );
 		blood_pool = GetPool<ParticleOneShot>();
 		// Trails are the largest pool because every moving blood gib leaves a spot every 0.05
 		// seconds.
 		for (int i=0; i<1000; i++) {
 			ParticleOneShot blood = new ParticleOneShot( material, blood_size.x, blood_size.y, blood_uvs, 0.15f );
-			blood.SetLayer( -1 );
+			blood.SetLayer( Main.SPRITES_LAYER );
 			blood_pool.Add( blood );
 		}
 		blood_pool.FinishAdd();
@@ -74,17 +74,17 @@ public class ParticleManager {
 
 		//Blood explosions
 		TileUVs[] blood_gibs_uvs = anims.GetAnim( "blood" );
-		Vector2Int blood_gibs_size = soss.GetVector2Int( "blood", "size" );
+		Vector2Int blood_gibs_size = db.GetVector2Int( "blood", "size" );
 		blood_gib_pool = GetPool<ParticlePhysics>();
 		for (int i=0; i<50; i++) {
 			ParticlePhysics blood_gib = new ParticlePhysics( material, blood_gibs_size.x, blood_gibs_size.y, blood_gibs_uvs );
-			blood_gib.SetLayer( -1 );
+			blood_gib.SetLayer( Main.SPRITES_LAYER );
 			blood_gib_pool.Add( blood_gib );
 		}
 		blood_gib_pool.FinishAdd();
 
 		//Lolly Explosion
-		Vector2Int lolly_size = soss.GetVector2Int( "lolly1", "size" );
+		Vector2Int lolly_size = db.GetVector2Int( "lolly1", "size" );
 		lolly_pool = GetPool<ParticlePhysics>();
 		for (int i=0; i<200; i++) {
 			// The 200 lollies cycle through the six animations "lolly1".."lolly6"; every one uses
@@ -92,19 +92,19 @@ public class ParticleManager {
 			int index = i%6;
 			// Lollies do not paste onto the background when they stop and leave no blood trail.
 			ParticlePhysics lolly = new ParticlePhysics( material, lolly_size.x, lolly_size.y, anims.GetAnim( "lolly"+(index+1) ), true, false );
-			lolly.SetLayer( -1 );
+			lolly.SetLayer( Main.SPRITES_LAYER );
 			lolly.SetGravity( 100 );
 			lolly_pool.Add( lolly );
 		}
 		lolly_pool.FinishAdd();
 
 		//Bat
-		Vector2Int bat_size = soss.GetVector2Int( "bat", "size" ); //assume all bats are this size
+		Vector2Int bat_size = db.GetVector2Int( "bat", "size" ); //assume all bats are this size
 		TileUVs[] bat_uvs = anims.GetAnim( "bat" );
 		bat_pool = GetPool<ParticleBat>();
 		for (int i=0; i<20; i++) {
 			ParticleBat bat = new ParticleBat( material, bat_size.x, bat_size.y, bat_uvs, 0.05f );
-			bat.SetLayer( 1 );
+			bat.SetLayer( Main.BG_EFFECTS_LAYER );
 			bat_pool.Add( bat );
 		}
 		bat_pool.FinishAdd();
@@ -203,9 +203,9 @@ public class ParticleManager {
 			// SetPos, SetVel and the anim are all overwritten, so reusing a leaf, snow or other
 			// animated particle needs no Reset first.
 			leaf.SetRate( UnityEngine.Random.Range(0.09f, 0.12f) );
-			leaf.SetPos( UnityEngine.Random.Range( 0,480 ), UnityEngine.Random.Range(0,272) );
+			leaf.SetPos( UnityEngine.Random.Range( 0,Main.SCREEN_PX_WIDTH ), UnityEngine.Random.Range(0,Main.SCREEN_PX_HEIGHT) );
 			
-			float xvel = (float)UnityEngine.Random.Range( -15, 15 );
+			float xvel = UnityEngine.Random.Range( -15, 15 );
 			leaf.SetVel( xvel, UnityEngine.Random.Range(3,15) );
 			
 			// Leaves face their horizontal direction of travel.
@@ -231,7 +231,7 @@ public class ParticleManager {
 			snow.SetAnim( snow_big_anim );
 			//smaller flakes fall slower
 			snow.SetRate( UnityEngine.Random.Range(0.05f, 0.1f ) );
-			snow.SetPos( UnityEngine.Random.Range( 0,480 ), UnityEngine.Random.Range(0,272) );
+			snow.SetPos( UnityEngine.Random.Range( 0,Main.SCREEN_PX_WIDTH ), UnityEngine.Random.Range(0,Main.SCREEN_PX_HEIGHT) );
 			snow.SetVel( UnityEngine.Random.Range( -15, 15 ), UnityEngine.Random.Range(10,25) );
 			snow.RandomFrame();
 		}
@@ -239,10 +239,10 @@ public class ParticleManager {
 		for (int i=0; i<fg_amount; i++) {
 			ParticleAnimated snow = animated_pool.Get();
 			snow.SetAnim( snow_anim );
-			snow.SetLayer( -3 );
+			snow.SetLayer( Main.FG_EFFECTS_LAYER );
 			//smaller flakes fall slower
 			snow.SetRate( UnityEngine.Random.Range(0.05f, 0.1f ) );
-			snow.SetPos( UnityEngine.Random.Range( 0,480 ), UnityEngine.Random.Range(0,272) );
+			snow.SetPos( UnityEngine.Random.Range( 0,Main.SCREEN_PX_WIDTH ), UnityEngine.Random.Range(0,Main.SCREEN_PX_HEIGHT) );
 			snow.SetVel( UnityEngine.Random.Range( -15, 15 ), UnityEngine.Random.Range(5,20) );
 			snow.RandomFrame();
 		}

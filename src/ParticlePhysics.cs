@@ -108,7 +108,7 @@ public class ParticlePhysics : Particle{
 		}
 
 		//kill if we reach the darkness
-		if ( sprite.x < 0 || sprite.x > 480 || sprite.y < -80 || sprite.y > 272 ) {
+		if ( sprite.x < 0 || sprite.x > Main.SCREEN_PX_WIDTH || sprite.y < -80 || sprite.y > Main.SCREEN_PX_HEIGHT ) {
 			this.active = false;
 		}
 	}

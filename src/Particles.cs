@@ -18,7 +18,7 @@ using UnityEngine;
 
 	public Particle( Material material, int width, int height ) {
 		sprite = new Sprite( material, width, height, true );
-		sprite.SetLayer( 1f );
+		sprite.SetLayer( Main.BG_EFFECTS_LAYER );
 	}
 
 	public void Destroy() {
@@ -91,9 +91,9 @@ public class ParticleAnimated : Particle{
 		// Edges sit one sprite size outside the screen so a particle is fully hidden before it
 		// wraps.
 		left_edge   = 0 - width;
-		right_edge  = 480 + width;
+		right_edge  = Main.SCREEN_PX_WIDTH + width;
 		top_edge    = 0 - height;
-		bottom_edge = 272 + height;
+		bottom_edge = Main.SCREEN_PX_HEIGHT + height;
 	}
 
 	public override void Update( float deltaTime ) {
@@ -119,10 +119,10 @@ public class ParticleAnimated : Particle{
 		}
 
 		//wrap on edge of screen
-		if (pos.x < left_edge)   { pos.x += 480; }
-		if (pos.x > right_edge)  { pos.x -= 480; }
-		if (pos.y < top_edge)    { pos.y += 272; }
-		if (pos.y > bottom_edge) { pos.y -= 272; }
+		if (pos.x < left_edge)   { pos.x += Main.SCREEN_PX_WIDTH; }
+		if (pos.x > right_edge)  { pos.x -= Main.SCREEN_PX_WIDTH; }
+		if (pos.y < top_edge)    { pos.y += Main.SCREEN_PX_HEIGHT; }
+		if (pos.y > bottom_edge) { pos.y -= Main.SCREEN_PX_HEIGHT; }
 	}
 
 	public void SetAnim( TileUVs[] uv_tiles ) {
@@ -151,7 +151,7 @@ public class ParticleAnimated : Particle{
 		hold_timer.Restart( 0 );
 		anim_timer.Restart( 0 );
 		active = false;
-		SetLayer( 1f );
+		SetLayer( Main.BG_EFFECTS_LAYER );
 	}
 
 	int clamp( int input, int min, int max ) {
@@ -186,7 +186,7 @@ public class ParticleBat : ParticleAnimated {
 		if (this.sprite.x<0 && vel.x<0) { vel.x *= -1; }
 		if (this.sprite.y<0 && vel.y<0) { vel.y *= -1; }
 
-		if (this.sprite.x>480 && vel.x>0) { vel.x *= -1; }
+		if (this.sprite.x>Main.SCREEN_PX_WIDTH && vel.x>0) { vel.x *= -1; }
 		if (this.sprite.y>floor && vel.y>0) {
 			vel.y *= -1;
 		}
