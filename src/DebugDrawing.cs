@@ -64,10 +64,10 @@ public class DebugDrawing {
         }
 
         // Count before Add is the index the square will occupy.
-        int r = managed.Count;
+        int index = managed.Count;
         Debug_Square square = new Debug_Square(follow, this);
         managed.Add(square);
-        return r;
+        return index;
     }
 
     public Debug_SquareFilled CreateSquareFilled()

@@ -15,7 +15,7 @@ public class Debug_Point : IRenderable {
     {
         sprite = new SpriteColoured(Main.global_assets.Get<Material>("player material"), 1, 1, false);
         // Layer -6 matches the other debug shapes and the fade overlay.
-        sprite.SetLayer(-6);
+        sprite.SetLayer(Main.OVERLAY_LAYER);
     }
 
     public void Update(float deltaTime)

@@ -21,7 +21,7 @@ public class Debug_Square : IRenderable {
     public Debug_Square()
     {
         square = new DrawSquare(0, 0, 16, 16, 1, false);
-        square.SetLayer(-6);
+        square.SetLayer(Main.OVERLAY_LAYER);
     }
 
     public Debug_Square(CollisionRect follow, DebugDrawing owner)
@@ -29,7 +29,7 @@ public class Debug_Square : IRenderable {
         this.owner = owner;
         this.follow = follow;
         square = new DrawSquare(follow.GetX(), follow.GetY(), follow.GetWidth(), follow.GetHeight(), 1, false);
-        square.SetLayer(-6);
+        square.SetLayer(Main.OVERLAY_LAYER);
     }
 
     /// <summary>

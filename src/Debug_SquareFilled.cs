@@ -13,7 +13,7 @@ public class Debug_SquareFilled : IRenderable {
     public Debug_SquareFilled()
     {
         sprite = new SpriteColoured(Main.global_assets.Get<Material>("player material"), 1, 1, false);
-        sprite.SetLayer(-6);
+        sprite.SetLayer(Main.OVERLAY_LAYER);
     }
 
     public void Update(float deltaTime)

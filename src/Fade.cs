@@ -20,8 +20,8 @@ public class Fade {
         timer.Stop();
         // Overlay covers 480 by 272, the screen size the backgrounds also assume.
         overlay = new Bitmap(Main.fade_material, null, true);
-        overlay.SetSize(480, 272);
-        overlay.SetLayer(-6);
+        overlay.SetSize(Main.SCREEN_PX_WIDTH, Main.SCREEN_PX_HEIGHT);
+        overlay.SetLayer(Main.OVERLAY_LAYER);
         overlay.SetColour(0, 0, 0);
     }
 

@@ -209,7 +209,7 @@ public class Main : MonoBehaviour
 
 		// This must run after every SetProperty call above, because it derives STANDABLE and SAFE
 		// from the properties already assigned. It covers type ids 0 to 94 only.
-		for (int type = 0; type < 95; type++)
+		for (int type = 0; type < (int)BlockProperties.Type.TOTAL; type++)
 		{
 			// Add shortcuts so that S squares become SB and SA, P squares become PA (don't have SPRING though)
 			if (block_properties.HasProperty(type, BlockProperties.Property.SOLID | BlockProperties.Property.PLATFORM) && !block_properties.HasProperty(type, BlockProperties.Property.SPRING | BlockProperties.Property.DEATH)) block_properties.AddProperty(type, BlockProperties.Property.STANDABLE);
@@ -467,14 +467,14 @@ public class Main : MonoBehaviour
 		// Each level theme needs a playlist for shuffling song order and for imaging
 		foreach (string theme in themes.GetNames())
 		{
-			string[] strings = themes.GetArray(theme, "songs");
+			string[] songs = themes.GetArray(theme, "songs");
 
 			Debug.Log("Finding songs for " + theme);
 
-			if (strings.Length != 0)
+			if (songs.Length != 0)
 			{
-				Debug.Log("Added " + strings.Length + " songs");
-				jukebox.AddThemePlaylist(theme, strings, true); // Theme songs in a shuffled playlist
+				Debug.Log("Added " + songs.Length + " songs");
+				jukebox.AddThemePlaylist(theme, songs, true); // Theme songs in a shuffled playlist
 			}
 		}
 

@@ -218,10 +218,10 @@ public class MainMenu : global::State
 		ready_gem_positions = new SettingsDatabase( asset_loader.Get<TextAsset>( "ready positions"));
 		// Eight gems, one per possible player. They start in the eight-player layout until
 		// UpdateGemLayouts repositions them.
-		ready_gems = new SpritePaletted[8];
-		ready_gem_frame = new int[8];
+		ready_gems = new SpritePaletted[Main.TOTAL_PLAYERS];
+		ready_gem_frame = new int[Main.TOTAL_PLAYERS];
 		Settings ready_positions_settings = ready_gem_positions.GetSettings( "8");
-		for ( int i=0; i<8; i++)
+		for ( int i=0; i<Main.TOTAL_PLAYERS; i++)
 		{
 			SpritePaletted gem = new SpritePaletted( Main.global_assets.Get<Material>( "player material"));
 			ready_gem_assets.Apply( gem);
@@ -251,7 +251,7 @@ public class MainMenu : global::State
 		popup = new Text( Main.fonts["small"], 240, 136, 0f);
 		popup.SetAlign( Text.Align.CENTER, Text.VAlign.CENTER);
 		popup.SetBackground( Text.BackgroundType.ROUNDED, -1);
-		popup.SetLayer( -5f);
+		popup.SetLayer( Main.MENU_LAYER);
 		popup.SetWrap( 270);
 		popup.visible = false;
 
@@ -838,7 +838,7 @@ public class MainMenu : global::State
 			}
 
 			// Capped at eight to fit the ready_gems array.
-			if ( active_players.Count >= 8)
+			if ( active_players.Count >= Main.TOTAL_PLAYERS)
 			{
 				break;
 			}

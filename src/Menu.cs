@@ -46,7 +46,7 @@ public class Menu {
 		//init the menu text items
 		for (int i=0; i<item_ids.Length; i++) {
 			Text t = new Text( font, 0,0 );
-			t.SetLayer(-5);
+			t.SetLayer(Main.MENU_LAYER);
 			if (i==0) { //the heading
 				t.SetAlign(Text.Align.CENTER,Text.VAlign.TOP);
 			}
@@ -76,7 +76,7 @@ public class Menu {
 		text_items[0].SetText( "- "+menu_item_names.Get("heading")+" -");
 
 		caret = new SpriteColoured( Main.pixel_material, 8,8, false );
-		caret.SetLayer(-5f);
+		caret.SetLayer(Main.MENU_LAYER);
 		caret.SetTexture( caret_tex );
 		caret.SetColour( col_selected );
 

@@ -14,8 +14,8 @@ public class Score : State
 	public Score( StateManager state_manager, State.LoadDone callback) : base( state_manager, callback)
 	{
 		background = new Bitmap( Main.pixel_material, null, true);
-		background.SetSize( 480, 272);
-		background.SetLayer( 3f);
+		background.SetSize( Main.SCREEN_PX_WIDTH, Main.SCREEN_PX_HEIGHT);
+		background.SetLayer( Main.BACKGROUND_LAYER);
 		background.SetColour( 0f, 0f, 0f);
 
 		// Nothing here loads asynchronously, so loading is reported done right away.

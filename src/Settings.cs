@@ -162,15 +162,15 @@ public class Settings
 
 	public bool GetBool(string key)
 	{
-		string val = Get(key).ToLower();
-		if (val == "yes" || val == "true" || val == "on" || val == "1")
+		string value = Get(key).ToLower();
+		if (value == "yes" || value == "true" || value == "on" || value == "1")
 			return true;
 
-		if (val == "no" || val == "false" || val == "off" || val == "0")
+		if (value == "no" || value == "false" || value == "off" || value == "0")
 			return false;
 
 		// Any other non-empty value counts as true, so "maybe" is true. An empty value is false.
-		return (val != "" && true);
+		return (value != "" && true);
 	}
 
 

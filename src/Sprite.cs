@@ -176,7 +176,7 @@ public class Sprite
 	/// </summary>
 	protected Vector3 GetMeshPos()
 	{
-		return new Vector3(x / 16f, (272 - y) / 16f, layer);
+		return new Vector3(x / 16f, (Main.SCREEN_PX_HEIGHT - y) / 16f, layer);
 	}
 
 	public virtual void Render()

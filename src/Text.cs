@@ -655,17 +655,17 @@ public class Text : IManagable
             {
                 x = 0 - bounding_box.left_size;
             }
-            if(bounding_box.right_edge > 480)
+            if(bounding_box.right_edge > Main.SCREEN_PX_WIDTH)
             {
-                x = 480 - bounding_box.right_size;
+                x = Main.SCREEN_PX_WIDTH - bounding_box.right_size;
             }
             if(bounding_box.top_edge < 0)
             {
                 y = 0 - bounding_box.top_size;
             }
-            if (bounding_box.bottom_edge > 272)
+            if (bounding_box.bottom_edge > Main.SCREEN_PX_HEIGHT)
             {
-                y = 272 - bounding_box.bottom_size;
+                y = Main.SCREEN_PX_HEIGHT - bounding_box.bottom_size;
             }
             bounding_box.SetPos(x, y);
         }
@@ -690,7 +690,7 @@ public class Text : IManagable
         // Turns top-left pixel y into bottom-up world y. The font height is subtracted because the
         // mesh origin is at the bottom of the first row. Example: y 0, height 16, scale 1 gives
         // (272 - 16) / 16 = 16.
-        pos.y = ((272 - y) - (font.height * scale.y))/ 16.0f;
+        pos.y = ((Main.SCREEN_PX_HEIGHT - y) - (font.height * scale.y))/ 16.0f;
         matrix.SetTRS(pos, Quaternion.identity, scale);
     }
     public void SetLayer(float z)
